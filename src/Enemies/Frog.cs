@@ -1,0 +1,23 @@
+using Microsoft.Xna.Framework;
+using Renderer;
+using FarseerGames.FarseerPhysics.Collisions;
+
+namespace Enemies
+{
+    public class Frog : Enemies.SteadyMover
+    {
+        /// <summary>
+        /// Poison melee enemy whose 0 in the speed slot, where others pass 400 to 8000, suggests it
+        /// moves in bursts.
+        /// </summary>
+        public Frog(Vector2 pos)
+        {
+            m_properties.SetProperty(PlayerData.AttackProperties.PHYSICAL, 10, 0);
+            m_properties.SetProperty(PlayerData.AttackProperties.POISON, 20, 30);
+            RenderSprite spr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(200, 831, 22, 21), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
+            spr.Origin = new Vector2(0, -0.5f);
+            // The 60000 setting is zero for most enemies; only Bull uses a larger value here.
+            Initialize(pos, spr,new Vector2(20,20),0,1500,400,60000,50,BASE_ATTACK_SPEED);
+        }
+    }
+}

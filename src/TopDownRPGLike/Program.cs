@@ -1,0 +1,14 @@
+namespace TopDownRPGLike
+{
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+            // The using block disposes the game once Run returns.
+            using (Game1 game = new Game1())
+            {
+                game.Run();
+            }
+        }
+    }
+}
