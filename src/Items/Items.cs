@@ -53,13 +53,13 @@ namespace Items
                 if (outlined)
                 {
                     //Draw the Text
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.eightBitWarzOutline, countText, m_spr.Position + new Microsoft.Xna.Framework.Vector2(18, -17), Microsoft.Xna.Framework.Graphics.Color.White, m_spr.Depth);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.eightBitWarzOutline, countText, m_spr.Position + new Microsoft.Xna.Framework.Vector2(18, -17), Microsoft.Xna.Framework.Color.White, m_spr.Depth);
 
                 }
                 else
                 {
                     //Draw the Text
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.eightBitWarz, countText, m_spr.Position + new Microsoft.Xna.Framework.Vector2(18, -25), Microsoft.Xna.Framework.Graphics.Color.Black, m_spr.Depth);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.eightBitWarz, countText, m_spr.Position + new Microsoft.Xna.Framework.Vector2(18, -25), Microsoft.Xna.Framework.Color.Black, m_spr.Depth);
                 }
             }
         }

@@ -109,8 +109,8 @@ namespace TopDownRPGLike
             
             m_stkScreens = new List<Screens.Screen>();
             
-            positionColorVertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
-            b = new BasicEffect(this.GraphicsDevice, null);
+            positionColorVertexDeclaration = VertexPositionColor.VertexDeclaration;
+            b = new BasicEffect(this.GraphicsDevice);
             b.VertexColorEnabled = true;
             
             // The camera sits at z = 1 and the world is moved to z = -1, so geometry lies 2 units
@@ -198,7 +198,7 @@ namespace TopDownRPGLike
             return m_iTrialTimePlayed > 420 * 1000;
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             // Only the top screen is checked. A StartScreen lower in the stack does not get
             // EndPhysicsLoop from here.
@@ -294,13 +294,12 @@ namespace TopDownRPGLike
             m_tDrawTracker.Update(gameTime);
             GraphicsDevice.Clear(new Color(33, 28, 43));
 
-            this.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            this.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            this.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
 
 
             GameBeginDraw();
             Renderer.SceneRenderer.SetActiveTexture(null);
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Renderer.SceneRenderer.GetBatchMatrix());
+            spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Renderer.SceneRenderer.GetBatchMatrix());
             Renderer.SceneRenderer.IniFrame();
             Renderer.SceneRenderer.GetEffect();
 
@@ -325,7 +324,7 @@ namespace TopDownRPGLike
                         GameBeginDraw();
                         Renderer.SceneRenderer.SetActiveTexture(null);
                         m_stkScreens[iIndex].SetViewport(iPassIndex);
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Renderer.SceneRenderer.GetBatchMatrix());
+                        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Renderer.SceneRenderer.GetBatchMatrix());
                         Renderer.SceneRenderer.IniFrame();
                         m_stkScreens[iIndex].Draw(m_tDrawTracker, iPassIndex);
                     }
@@ -339,7 +338,7 @@ namespace TopDownRPGLike
                 GameBeginDraw();
                 Renderer.SceneRenderer.SetActiveTexture(null);
                 m_stkScreens[iIndex].SetViewport(iPassIndex);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None, Renderer.SceneRenderer.GetBatchMatrix());
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Renderer.SceneRenderer.GetBatchMatrix());
                 Renderer.SceneRenderer.IniFrame();
                 m_stkScreens.Last().Draw(m_tDrawTracker, iPassIndex);
                 Renderer.ParticleManager.Draw(m_tDrawTracker, iPassIndex);
@@ -355,8 +354,8 @@ namespace TopDownRPGLike
                 // With the guide open, the batch is reset to a full-screen viewport.
                 Renderer.SceneRenderer.SetViewport(new Vector2(0, 0), 
                     new Vector2(Renderer.SceneRenderer.GetScreenDim().X, Renderer.SceneRenderer.GetScreenDim().Y), false);
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, 
-                    SaveStateMode.None, Renderer.SceneRenderer.GetBatchMatrix());
+                spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, 
+                    null, null, null, null, Renderer.SceneRenderer.GetBatchMatrix());
                 Renderer.SceneRenderer.IniFrame();
             }
             

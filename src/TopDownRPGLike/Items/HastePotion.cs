@@ -1,9 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Renderer;
-using TopDownRPGLike.PlayerData;
+using PlayerData;
 
-namespace TopDownRPGLike.Items
+namespace Items
 {
     /// <summary>
     /// Consumable that gives the player 10 seconds of haste and plays its sound.

@@ -1,6 +1,6 @@
-using TopDownRPGLike.Enemies;
+using Enemies;
 
-namespace TopDownRPGLike.PlayerData
+namespace PlayerData
 {
     /// <summary>
     /// Per-element attack and defence values for one item or creature, indexed by the

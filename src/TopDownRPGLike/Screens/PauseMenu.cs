@@ -5,9 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Renderer;
-using TopDownRPGLike.PlayerData;
+using PlayerData;
 
-namespace TopDownRPGLike.Screens
+namespace Screens
 {
     /// <summary>
     /// Pause overlay with a selectable list of buttons, a controls screen, and a purchase entry

@@ -3,9 +3,9 @@ using System.Linq;
 using Renderer;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using TopDownRPGLike.PlayerData;
+using PlayerData;
 
-namespace TopDownRPGLike.Weapons
+namespace Weapons
 {
     /// <summary>
     /// Spawns element particles over a weapon sprite, choosing each element at a rate that matches

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
 using Microsoft.Xna.Framework.Storage;
-using TopDownRPGLike.PlayerData;
+using PlayerData;
 
-namespace TopDownRPGLike.Weapons
+namespace Weapons
 {
     /// <summary>
     /// XML save record; its public fields and the parameterless constructor are what XmlSerializer

@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TopDownRPGLike.Physics;
+using Physics;
 using Renderer;
 using Microsoft.Xna.Framework;
-using TopDownRPGLike.Weapons;
+using Weapons;
 using Microsoft.Xna.Framework.Graphics;
 using MathTools;
-using TopDownRPGLike.PlayerData;
+using PlayerData;
 using TopDownRPGLike;
 
-namespace TopDownRPGLike.Enemies.Attachabales
+namespace Enemies.Attachabales
 {
     /// <summary>
     /// Fires pooled projectiles from an enemy at a fixed interval, or on the shared doll clock when
