@@ -18,14 +18,14 @@ namespace Enemies
             SpriteImage img = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
             // Angles are 0, ±π/4, ±π/2, ±3π/4 and π, so together they cover the full circle in
             // 45-degree steps.
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, 0, img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -(float)(Math.PI/4), img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)(Math.PI / 4), img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)(Math.PI / 2), img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -(float)(Math.PI / 2), img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -3 * (float)(Math.PI / 4), img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)Math.PI, img));
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, 3 * (float)(Math.PI / 4), img));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, 0, img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -(float)(Math.PI/4), img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)(Math.PI / 4), img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)(Math.PI / 2), img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -(float)(Math.PI / 2), img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, -3 * (float)(Math.PI / 4), img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, (float)Math.PI, img, Vector2.Zero));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 500, 500, 800, Vector2.Zero, 3 * (float)(Math.PI / 4), img, Vector2.Zero));
         }
     }
 }

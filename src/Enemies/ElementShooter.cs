@@ -47,12 +47,12 @@ namespace Enemies
             for (int i = 0; i < 10; ++i)
             {
                 Enemies.Attachabales.ProjectileLauncher temp
-                = new Enemies.Attachabales.ProjectileLauncher(this, 2000, SceneRenderer.GetRand(200,500), SceneRenderer.GetRand(50,300), new Vector2(0, 25), SceneRenderer.GetRand(-0.4f,0.4f), img1);
+                = new Enemies.Attachabales.ProjectileLauncher(this, 2000, SceneRenderer.GetRand(200,500), SceneRenderer.GetRand(50,300), new Vector2(0, 25), SceneRenderer.GetRand(-0.4f,0.4f), img1, Vector2.Zero);
                 // Half the launchers start at BASE_ATTACK_SPEED, so the spray comes in two
                 // staggered waves.
                 temp.Timer = BASE_ATTACK_SPEED;
                 AddAttachment(temp);
-                temp = new Enemies.Attachabales.ProjectileLauncher(this, 2000, SceneRenderer.GetRand(200, 500), SceneRenderer.GetRand(50, 300), new Vector2(0, 25), SceneRenderer.GetRand(-0.4f, 0.4f), img1);
+                temp = new Enemies.Attachabales.ProjectileLauncher(this, 2000, SceneRenderer.GetRand(200, 500), SceneRenderer.GetRand(50, 300), new Vector2(0, 25), SceneRenderer.GetRand(-0.4f, 0.4f), img1, Vector2.Zero);
                 AddAttachment(temp);
             }
         }

@@ -11,14 +11,8 @@ namespace Enemies
     /// Fills a level by weighted random picks of enemy kinds until the difficulty budget is spent,
     /// placing each on a free map spot.
     /// </summary>
-    public static class EnemySpawner
+    public static partial class EnemySpawner
     {
-        /// <summary>
-        /// Indexed by the ENEMY_TYPES number; GenerateEnemies reads entries 0 to 40, so it must
-        /// hold at least 41.
-        /// </summary>
-        static EnemyProperties[] m_properties;
-
         public static void GenerateEnemies(int levelNum, 
             LEVEL_TYPES levelType, float cost, 
             MapBuilder map, List<EnemyBase> enemies)

@@ -17,20 +17,20 @@ namespace Enemies
             Initialize(pos, spr, new Vector2(54, 54), 700, 1000, BASE_ATTACK_SPEED, 0, 100,BASE_ATTACK_SPEED);
             SpriteImage img1 = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
             // Every launcher has the same settings and aim; only the starting Timer differs.
-            Enemies.Attachabales.ProjectileLauncher temp = new Enemies.Attachabales.ProjectileLauncher(this,BASE_ATTACK_SPEED,500,700, new Vector2(0,27),0,img1);
+            Enemies.Attachabales.ProjectileLauncher temp = new Enemies.Attachabales.ProjectileLauncher(this,BASE_ATTACK_SPEED,500,700, new Vector2(0,27),0,img1, Vector2.Zero);
             AddAttachment(temp);
-            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1);
+            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1, Vector2.Zero);
             // Offsets of 0, 100, 200, 300 and 400 make the launchers fire one after another as a
             // burst of five rather than all at once.
             temp.Timer = 100;
             AddAttachment(temp);
-            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1);
+            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1, Vector2.Zero);
             temp.Timer = 200;
             AddAttachment(temp);
-            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1);
+            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1, Vector2.Zero);
             temp.Timer = 300;
             AddAttachment(temp);
-            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1);
+            temp = new Enemies.Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500, 700, new Vector2(0, 27), 0, img1, Vector2.Zero);
             temp.Timer = 400;
             AddAttachment(temp);
         }

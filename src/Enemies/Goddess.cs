@@ -15,12 +15,12 @@ namespace Enemies
             spr.Origin = new Vector2(0, 1);
 
             Initialize(pos, spr, new Vector2(33, 33), 1000f, 500f,
-                BASE_ATTACK_SPEED, 0f, 120, 1f);
+                BASE_ATTACK_SPEED, 0f, 120, 1);
             
             // Launchers sit every tenth of pi (18 degrees) around a full circle.
             for (float f = 0; f < 2 * System.Math.PI; f += (float)System.Math.PI * .1f)
             {
-                FixedAngleProjectileLauncher p = new FixedAngleProjectileLauncher(this, 1f, 300, 800, new Vector2(), f,
+                FixedAngleProjectileLauncher p = new FixedAngleProjectileLauncher(this, 1, 300, 800, new Vector2(), f,
                     SpriteManager.GetImage("images/fullspritesheet",
                     new Rectangle(410, 270, 35, 35)), new Vector2());
                 // Staggers start timers by angle, so launchers fire in a rotating sweep rather

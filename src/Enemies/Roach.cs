@@ -38,7 +38,7 @@ namespace Enemies
             spr.Origin = center - (spr.SurfaceScale / 2);
             
             Initialize(pos, spr, verts, 2400f, 2000f,
-                BASE_ATTACK_SPEED, 0f, 70, 1f);
+                BASE_ATTACK_SPEED, 0f, 70, 1);
         }
     }
 }

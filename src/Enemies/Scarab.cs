@@ -17,7 +17,7 @@ namespace Enemies
             SpriteImage img = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(410, 270, 35, 35));
             // A first setting of 200 against the usual 500 to 2000 gives the fastest firing rate
             // of these enemies.
-            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 200, 900, 500, Vector2.Zero,0, img));
+            AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this, 200, 900, 500, Vector2.Zero,0, img, Vector2.Zero));
         }
     }
 }

@@ -16,7 +16,6 @@ using Physics;
 
 using Map;
 
-using CollisionHandling;
 
 using MathTools;
 

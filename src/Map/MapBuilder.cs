@@ -7,7 +7,6 @@ using MathTools;
 using Renderer;
 using PlayerData;
 using Enemies;
-using Music;
 using Physics;
 
 namespace Map {

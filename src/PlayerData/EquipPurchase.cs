@@ -1263,7 +1263,7 @@ namespace PlayerData
             int count = 0;
             foreach (Weapons.PlayerWeapon w in m_lEquippedWeapons)
             {
-                if (w.Type == Weapons.WeaponTypes.WEAPON_SWORD)
+                if (w.Type == Weapons.WeaponTypes.WEAP_SWORD)
                 {
                     count++;
                 }
@@ -1342,7 +1342,7 @@ namespace PlayerData
                 {
                     //unequipping an equipped weapon
 
-                    if (SwordCountEquipped() >= 2 || m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]].Type != Weapons.WeaponTypes.WEAPON_SWORD)
+                    if (SwordCountEquipped() >= 2 || m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]].Type != Weapons.WeaponTypes.WEAP_SWORD)
                     {
                         m_lKeepWeapons.Add(m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]]);
                         m_lKeepWeapons.Sort(weaponComparer);
@@ -1529,7 +1529,7 @@ namespace PlayerData
 
                         // Equipping a sword drops the equipped weapon at index 0 if it is a
                         // starter weapon. Only index 0 is checked.
-                        if (m_lEquippedWeapons.Last().Type == Weapons.WeaponTypes.WEAPON_SWORD && m_lEquippedWeapons[0].StarterWeapon)
+                        if (m_lEquippedWeapons.Last().Type == Weapons.WeaponTypes.WEAP_SWORD && m_lEquippedWeapons[0].StarterWeapon)
                         {
                             m_lEquippedWeapons.RemoveAt(0);
                         }
@@ -1551,7 +1551,7 @@ namespace PlayerData
                         {
                             m_lEquippedWeapons.Add(m_lSellWeapons[m_SelectedIndex[m_iHighlightedIndex]]);
 
-                            if (m_lEquippedWeapons.Last().Type == Weapons.WeaponTypes.WEAPON_SWORD && m_lEquippedWeapons[0].StarterWeapon)
+                            if (m_lEquippedWeapons.Last().Type == Weapons.WeaponTypes.WEAP_SWORD && m_lEquippedWeapons[0].StarterWeapon)
                             {
                                 m_lEquippedWeapons.RemoveAt(0);
                             }
@@ -1723,7 +1723,7 @@ namespace PlayerData
                 else if (m_iHighlightedIndex == 5)
                 {
 
-                    if (SwordCountEquipped() >= 2 || m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]].Type != Weapons.WeaponTypes.WEAPON_SWORD)
+                    if (SwordCountEquipped() >= 2 || m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]].Type != Weapons.WeaponTypes.WEAP_SWORD)
                     {
                         m_lSellWeapons.Add(m_lEquippedWeapons[m_SelectedIndex[m_iHighlightedIndex]]);
                         m_lEquippedWeapons.RemoveAt(m_SelectedIndex[m_iHighlightedIndex]);

@@ -244,7 +244,7 @@ namespace PlayerData
             m_whitePass = SpriteManager.GetSprite("images/whitesquare", new Vector2(), 2001f);
             m_whitePass.Alpha = 0;
             m_whitePass.SurfaceScale = new Vector2(1280, 1280);
-            m_properties = new ObjectProperties(this);
+            m_properties = new ObjectProperties(this, null);
             m_iPoisonTimer = 0;
             m_fPoisonDamage = 0;
             m_iIceTimer = 0;
@@ -271,7 +271,7 @@ namespace PlayerData
             m_strCoins = "0";
             m_oldArmor = new List<PlayerArmor>();
             m_oldWeapons = new List<PlayerWeapon>();
-            ObjectProperties swordProps = new ObjectProperties(this);
+            ObjectProperties swordProps = new ObjectProperties(this, null);
             swordProps.SetProperty(AttackProperties.PHYSICAL, 30, 0);
             m_heldWeapons.Add(new PlayerWeapon(WeaponTypes.WEAP_SWORD, 2, swordProps, true, true));
             if (saveData != null)
@@ -1707,7 +1707,7 @@ namespace PlayerData
 
         public void CreateElementalImmunity(int time)
         {
-            m_PotionedProperties = new ObjectProperties(this);
+            m_PotionedProperties = new ObjectProperties(this, null);
             // The immunity keeps the armor's physical defense and sets every element to 500.
             // Because elemental defense is multiplied by ten in GetDamage, elemental attacks below
             // 5000 deal nothing. Any active freeze or poison is cut to end next frame.

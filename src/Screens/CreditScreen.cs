@@ -68,7 +68,7 @@ namespace Screens
                 if (textAlpha <= 0)
                 {
                     textAlpha = 0;
-                    TopDownRPGLike.Game1.PopScreen();
+                    TopDownRPGLike.Game1.PopScreen("");
                 }
             }
             else

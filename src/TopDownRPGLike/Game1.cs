@@ -218,6 +218,12 @@ namespace TopDownRPGLike
                 // open.
                 m_iTrialTimePlayed += gameTime.ElapsedGameTime.Milliseconds;
             }
+            // The playtest questionnaire opens once, when play time reaches the message minute.
+            if (!m_bMessageDisplayed && GetPlayPercent() >= 100)
+            {
+                m_bMessageDisplayed = true;
+                new Screens.TestDataPrompt();
+            }
 
             //If requesting in-game exit
             if (m_bExit)
@@ -337,7 +343,7 @@ namespace TopDownRPGLike
                 GameEndDraw();
                 GameBeginDraw();
                 Renderer.SceneRenderer.SetActiveTexture(null);
-                m_stkScreens[iIndex].SetViewport(iPassIndex);
+                m_stkScreens.Last().SetViewport(iPassIndex);
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Renderer.SceneRenderer.GetBatchMatrix());
                 Renderer.SceneRenderer.IniFrame();
                 m_stkScreens.Last().Draw(m_tDrawTracker, iPassIndex);
@@ -849,6 +855,7 @@ namespace TopDownRPGLike
         public static void RecordPlayTime(int i)
         {
             m_iPlayTime += i;
+            m_iTimePlayed += i;
         }
 
         public static int GetCoinsCollected()

@@ -328,9 +328,9 @@ namespace Weapons
                         if (ranVal < .05f)
                         {
                             int amtToGive = (int)(1 + SceneRenderer.GetRand(0, 10 + (level / 4)));
-                            // DARK ignores the level and uses a squared-distribution roll capped
+                            // VAMPIRE ignores the level and uses a squared-distribution roll capped
                             // near 10.
-                            if ((int)AttackProperties.DARK == j)
+                            if ((int)AttackProperties.VAMPIRE == j)
                                 amtToGive = (int)(1 + SceneRenderer.GetRandSqr(0, 9));
                             properties.SetProperty((AttackProperties)j, amtToGive, 0f);
                         }
@@ -338,7 +338,7 @@ namespace Weapons
                     else
                     {
                         int amtToGive = (int)(1 + SceneRenderer.GetRand(0, 10 + (level / 4)));
-                        if ((int)AttackProperties.DARK == j)
+                        if ((int)AttackProperties.VAMPIRE == j)
                             amtToGive = (int)(1 + SceneRenderer.GetRandSqr(0, 9));
                         properties.SetProperty((AttackProperties)j, amtToGive, 0f);
                     }

@@ -104,7 +104,7 @@ namespace Weapons
             m_obj.SetCollisionHandler(CollisionHandler);
             m_obj.ProjectileEnabled = false;
             m_spr.Position = m_obj.Position;
-            m_particleSpawner = new ElementalParticleSpawner(m_properties, 50, m_spr, -1);
+            m_particleSpawner = new ElementalParticleSpawner(m_properties, 50, m_spr, -1, Vector2.Zero);
 
             m_iCoolWait = rechargeTime;
             m_iFireWait = attackTime;

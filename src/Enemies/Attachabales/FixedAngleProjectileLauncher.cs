@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using FarseerPhysics.Dynamics;
 
 namespace Enemies.Attachabales
 {
@@ -137,13 +136,13 @@ namespace Enemies.Attachabales
                 if (m_iDollTimer > m_iDollWait)
                 {
                     Weapons.PointProjectile proj = GetProjectile();
-                    Vector2 shootDir;
-                    MathTools.VectorTools.Rotate(ref dirMove, m_fAngle, out shootDir);
+                    Vector2 shootDir = Vector2.Zero;
+                    MathTools.VectorTools.Rotate(ref dirMove, m_fAngle, ref shootDir);
 
-                    Vector2 offset;
+                    Vector2 offset = Vector2.Zero;
                     // Only the muzzle offset follows the enemy's rotation, not the firing
                     // direction.
-                    MathTools.VectorTools.Rotate(ref m_offset, m_enemyRef.Rotation, out offset);
+                    MathTools.VectorTools.Rotate(ref m_offset, m_enemyRef.Rotation, ref offset);
                     proj.Initialize(-shootDir * m_fProjectileSpeed, m_properties,
                         m_fProjectileRange, true, false, true, true, m_enemyRef.Position + offset);
 
@@ -165,11 +164,11 @@ namespace Enemies.Attachabales
                     m_iShootTimer -= m_iShootWait;
                     
                     Weapons.PointProjectile proj = GetProjectile();
-                    Vector2 shootDir;
-                    MathTools.VectorTools.Rotate(ref dirMove, m_fAngle, out shootDir);
+                    Vector2 shootDir = Vector2.Zero;
+                    MathTools.VectorTools.Rotate(ref dirMove, m_fAngle, ref shootDir);
 
-                    Vector2 offset;
-                    MathTools.VectorTools.Rotate(ref m_offset, m_enemyRef.Rotation, out offset);
+                    Vector2 offset = Vector2.Zero;
+                    MathTools.VectorTools.Rotate(ref m_offset, m_enemyRef.Rotation, ref offset);
                     proj.Initialize(-shootDir * m_fProjectileSpeed, m_properties,
                         m_fProjectileRange, true, false, true, true, m_enemyRef.Position + offset);
 
