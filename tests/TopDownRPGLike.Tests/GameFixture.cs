@@ -18,6 +18,9 @@ namespace TopDownRPGLike.Tests
         public Game1 Game { get; private set; }
         public string SaveRoot { get; private set; }
 
+        /// <summary>The screen stack as the first frame left it, bottom first.</summary>
+        public List<Screens.Screen> FirstScreens { get; private set; }
+
         private static readonly MethodInfo s_setKeys =
             typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
 
@@ -27,6 +30,8 @@ namespace TopDownRPGLike.Tests
             Environment.SetEnvironmentVariable("TOPDOWNRPG_SAVE_ROOT", SaveRoot);
             Game = new Game1();
             Game.RunOneFrame();
+            FirstScreens = new List<Screens.Screen>((List<Screens.Screen>)typeof(Game1)
+                .GetField("m_stkScreens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
 
         /// <summary>Runs frames of the real frame loop.</summary>
