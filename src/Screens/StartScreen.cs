@@ -726,6 +726,12 @@ namespace Screens
                                 p[i].Heal(2000);
                             }
                         }
+                        // O opens the physics settings menu, driven by the last controller to pause.
+                        if (ControlManager.KeyPressed(Keys.O))
+                        {
+                            m_optMenu.Pause();
+                            m_bIsOpt = true;
+                        }
                         for (int i = 0; i < m_iNumPlayers; i++)
                         {
                             p[i].HandleInput(gameTime);

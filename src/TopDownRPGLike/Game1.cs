@@ -200,11 +200,11 @@ namespace TopDownRPGLike
 
         protected override void OnExiting(object sender, ExitingEventArgs args)
         {
-            // Only the top screen is checked. A StartScreen lower in the stack does not get
-            // EndPhysicsLoop from here.
-            if (m_stkScreens.Last() is Screens.StartScreen)
+            // Every StartScreen on the stack is ended, since an error or upsell screen can be
+            // above it when the window is closed; its physics thread would keep the process alive.
+            foreach (Screens.StartScreen s in m_stkScreens.OfType<Screens.StartScreen>())
             {
-                ((Screens.StartScreen)m_stkScreens.Last()).EndPhysicsLoop();
+                s.EndPhysicsLoop();
             }
             base.OnExiting(sender, args);
         }
