@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using TopDownRPGLike;
@@ -30,17 +31,32 @@ namespace TopDownRPGLike.Tests
             Environment.SetEnvironmentVariable("TOPDOWNRPG_SAVE_ROOT", SaveRoot);
             Game = new Game1();
             Game.RunOneFrame();
-            FirstScreens = new List<Screens.Screen>((List<Screens.Screen>)typeof(Game1)
-                .GetField("m_stkScreens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+            FirstScreens = new List<Screens.Screen>(Stack());
         }
 
-        /// <summary>Runs frames of the real frame loop.</summary>
+        /// <summary>
+        /// Runs frames of the real frame loop. Each returns once a level's physics step for that
+        /// frame is done, so a test may change the world between frames.
+        /// </summary>
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
             {
                 Game.RunOneFrame();
+                foreach (Screens.StartScreen level in Stack().OfType<Screens.StartScreen>())
+                {
+                    System.Threading.AutoResetEvent stepDone = (System.Threading.AutoResetEvent)typeof(Screens.StartScreen)
+                        .GetField("myLock2", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+                    stepDone.WaitOne(5000);
+                    stepDone.Set();
+                }
             }
+        }
+
+        private static List<Screens.Screen> Stack()
+        {
+            return (List<Screens.Screen>)typeof(Game1)
+                .GetField("m_stkScreens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>Holds these keys down from the next frame on (no keys: all released).</summary>

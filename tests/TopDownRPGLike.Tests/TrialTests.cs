@@ -128,7 +128,7 @@ namespace TopDownRPGLike.Tests
         public void ThePauseMenusPurchaseEntryShowsTheSameErrorAndGoesWhenTheTrialEnds()
         {
             Screens.StartScreen level = StartLevel();
-            m_game.Frames(40);
+            m_game.Frames(70);
             m_game.Press(Keys.Enter);
             for (int i = 0; i < 4; i++)
             {
