@@ -28,7 +28,7 @@ namespace TopDownRPGLike.Tests
             Screens.StartScreen level = StartLevel(1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
-            Assert.True(Get<bool>(level, "m_bIsPaused"));
+            Assert.True(Level.Get<bool>(level, "m_bIsPaused"));
             PlayerData.Player player = Players(level)[0];
             Vector2 start = player.Position;
             int played = PlayTime();
@@ -38,7 +38,7 @@ namespace TopDownRPGLike.Tests
             Assert.Equal(start, player.Position);
             Assert.Equal(played, PlayTime());
             m_game.Press(Keys.Space);
-            Assert.False(Get<bool>(level, "m_bIsPaused"));
+            Assert.False(Level.Get<bool>(level, "m_bIsPaused"));
             m_game.Frames(10);
             Assert.True(PlayTime() > played + 100);
         }
@@ -50,12 +50,12 @@ namespace TopDownRPGLike.Tests
             Screens.StartScreen level = StartLevel(1);
             m_game.Frames(2);
             m_game.Press(Keys.O);
-            Assert.True(Get<bool>(level, "m_bIsOpt"));
+            Assert.True(Level.Get<bool>(level, "m_bIsOpt"));
             m_game.Press(Keys.S);
             m_game.Press(Keys.Space);
             Assert.Equal(!mode, Physics.PhysicsObjectManager.UpdateByPlayerMode);
             m_game.Press(Keys.B);
-            Assert.False(Get<bool>(level, "m_bIsOpt"));
+            Assert.False(Level.Get<bool>(level, "m_bIsOpt"));
             Physics.PhysicsObjectManager.UpdateByPlayerMode = mode;
         }
 
@@ -66,10 +66,10 @@ namespace TopDownRPGLike.Tests
             m_game.Frames(2);
             Kill(Players(level)[0]);
             m_game.Frames(2);
-            Assert.Equal("You died and are out of lives.", Get<string>(Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
+            Assert.Equal("You died and are out of lives.", Level.Get<string>(Level.Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
             m_game.Press(Keys.Space);
             m_game.Top<Screens.JoinScreen>();
-            Assert.True(Get<Thread>(level, "physicsThread").Join(2000));
+            Assert.True(Level.Get<Thread>(level, "physicsThread").Join(2000));
         }
 
         [Fact]
@@ -92,7 +92,7 @@ namespace TopDownRPGLike.Tests
             m_game.Press(Keys.B);
             m_game.Frames(35);
             Assert.Same(join, Game1.PeekScreen());
-            Assert.False(Get<bool>(join, "m_bLoadCredits"));
+            Assert.False(Level.Get<bool>(join, "m_bLoadCredits"));
             Assert.True(Vector2.Distance(new Vector2(565, 190), player.Position) < 1);
         }
 
@@ -109,7 +109,7 @@ namespace TopDownRPGLike.Tests
             m_game.Hold();
             Assert.True(TakeExitRequest());
             Exiting();
-            Assert.True(Get<Thread>(level, "physicsThread").Join(2000));
+            Assert.True(Level.Get<Thread>(level, "physicsThread").Join(2000));
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace TopDownRPGLike.Tests
             m_game.Press(Keys.Space);
             m_game.Top<Screens.GenericErrScreen>();
             Exiting();
-            Assert.True(Get<Thread>(level, "physicsThread").Join(2000));
+            Assert.True(Level.Get<Thread>(level, "physicsThread").Join(2000));
         }
 
         [Fact]
@@ -135,7 +135,7 @@ namespace TopDownRPGLike.Tests
             Screens.StartScreen level = StartLevel(1);
             m_game.Frames(2);
             m_game.Press(Keys.Enter);
-            Assert.False(Get<bool>(level, "m_bIsPaused"));
+            Assert.False(Level.Get<bool>(level, "m_bIsPaused"));
         }
 
         [Theory]
@@ -150,11 +150,11 @@ namespace TopDownRPGLike.Tests
             m_game.Press(Keys.Enter);
             m_game.Press(Keys.S);
             m_game.Press(Keys.Space);
-            Screens.PauseMenu menu = Get<Screens.PauseMenu>(level, "m_pauseMenu");
-            Assert.True(Get<bool>(menu, "m_bShowControls"));
+            Screens.PauseMenu menu = Level.Get<Screens.PauseMenu>(level, "m_pauseMenu");
+            Assert.True(Level.Get<bool>(menu, "m_bShowControls"));
             m_game.Press(key);
-            Assert.False(Get<bool>(menu, "m_bShowControls"));
-            Assert.True(Get<bool>(level, "m_bIsPaused"));
+            Assert.False(Level.Get<bool>(menu, "m_bShowControls"));
+            Assert.True(Level.Get<bool>(level, "m_bIsPaused"));
         }
 
         [Fact]
@@ -168,7 +168,7 @@ namespace TopDownRPGLike.Tests
             m_game.Press(Keys.W);
             m_game.Press(Keys.Space);
             m_game.Top<Screens.JoinScreen>();
-            Assert.True(Get<Thread>(level, "physicsThread").Join(2000));
+            Assert.True(Level.Get<Thread>(level, "physicsThread").Join(2000));
         }
 
         [Theory]
@@ -203,7 +203,7 @@ namespace TopDownRPGLike.Tests
             Assert.True(PlayTime() > played);
             Kill(Players(level)[1]);
             m_game.Frames(2);
-            Assert.Equal("All players are out of lives.", Get<string>(Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
+            Assert.Equal("All players are out of lives.", Level.Get<string>(Level.Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
             m_game.Press(Keys.K);
             m_game.Hold(Keys.NumPad0);
             m_game.Frames(1);
@@ -254,12 +254,12 @@ namespace TopDownRPGLike.Tests
 
         private static PlayerData.Player[] Players(Screens.StartScreen level)
         {
-            return Get<PlayerData.Player[]>(level, "p");
+            return Level.Get<PlayerData.Player[]>(level, "p");
         }
 
         private static void Kill(PlayerData.Player player)
         {
-            Get<IList>(player, "m_hearts").Clear();
+            Level.Get<IList>(player, "m_hearts").Clear();
         }
 
         /// <summary>Reads and clears Game1's exit request, so the shared game keeps running.</summary>
@@ -275,11 +275,6 @@ namespace TopDownRPGLike.Tests
         private void Exiting()
         {
             typeof(Game1).GetMethod("OnExiting", Any).Invoke(m_game.Game, new object[] { m_game.Game, new ExitingEventArgs() });
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, Any).GetValue(owner);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace TopDownRPGLike.Tests
             join.StartGame();
             m_game.Frames(2);
             Screens.StartScreen level = m_game.Top<Screens.StartScreen>();
-            Player player = Get<Player[]>(level, "p")[0];
+            Player player = Level.Get<Player[]>(level, "p")[0];
             player.AwardCoins(500);
             PlayerWeapon bow = Weapon(WeaponTypes.WEAP_BOW, 30);
             PlayerWeapon sword = Weapon(WeaponTypes.WEAP_SWORD, 7);
@@ -47,11 +47,11 @@ namespace TopDownRPGLike.Tests
             player.AwardWeapon(sword);
             player.AwardArmor(armor);
 
-            player.Position = Get<Vector2>(Get<object>(level, "mapBuilder"), "m_vEndPoint");
+            player.Position = Level.Get<Vector2>(Level.Get<object>(level, "mapBuilder"), "m_vEndPoint");
             m_game.Frames(60);
             Assert.True(player.HasPassed);
             Assert.Equal(new[] { "Gold coins: 500", "Net Worth: 500", "1 armor found", "2 weapons found" },
-                Get<List<string>>(player, "m_lootText"));
+                Level.Get<List<string>>(player, "m_lootText"));
 
             // A opens the shop; then: equip the found boots, keep the bow (the found sword stays
             // for sale), buy a health potion, and Start readies.
@@ -62,14 +62,14 @@ namespace TopDownRPGLike.Tests
                 m_game.Press(key);
             }
             Assert.True(player.HasCompletedShop);
-            for (int i = 0; i < 120 && Get<Player[]>(level, "p")[0] == player; i++)
+            for (int i = 0; i < 120 && Level.Get<Player[]>(level, "p")[0] == player; i++)
             {
                 m_game.Frames(1);
             }
 
             Assert.Same(level, m_game.Top<Screens.StartScreen>());
             Assert.Equal(2, Game1.GetCurrentLevel());
-            Player next = Get<Player[]>(level, "p")[0];
+            Player next = Level.Get<Player[]>(level, "p")[0];
             Assert.NotSame(player, next);
             Assert.Equal(400 + sword.CoinValue(), next.Coins);
             Assert.Equal(500 + sword.CoinValue(), next.GlobalCoins);
@@ -99,7 +99,7 @@ namespace TopDownRPGLike.Tests
             player.HeldItems[0].Count = potions;
             Select(shop, 7, row);
             shop.EquipItem();
-            System.Type bought = Get<List<Items.ItemBase>>(shop, "m_lPurchasableItems")[row].GetType();
+            System.Type bought = Level.Get<List<Items.ItemBase>>(shop, "m_lPurchasableItems")[row].GetType();
             Assert.Equal(coinsLeft, player.Coins);
             Assert.Equal(countOfType, player.HeldItems.Where(item => item.GetType() == bought).Sum(item => item.Count));
         }
@@ -120,7 +120,7 @@ namespace TopDownRPGLike.Tests
             shop.KeepItem();
             shop.EquipItem();
             Assert.Same(found, Assert.Single(player.FoundWeapons));
-            Assert.Equal(1f, Get<Renderer.RenderSprite>(shop, "m_failSpr").Alpha);
+            Assert.Equal(1f, Level.Get<Renderer.RenderSprite>(shop, "m_failSpr").Alpha);
 
             Select(shop, 5, 0);
             shop.SellItem();
@@ -227,8 +227,8 @@ namespace TopDownRPGLike.Tests
                 m_game.Press(Keys.Space);
                 m_game.Press(Keys.NumPad0);
                 m_game.Frames(2);
-                Assert.Equal(new[] { "Net Worth: 100", "Net Worth: 101" }, Get<string[]>(join, "netWorths").Take(2));
-                Assert.Equal(maxDepth, Get<int>(join, "max_depth"));
+                Assert.Equal(new[] { "Net Worth: 100", "Net Worth: 101" }, Level.Get<string[]>(join, "netWorths").Take(2));
+                Assert.Equal(maxDepth, Level.Get<int>(join, "max_depth"));
                 Assert.Equal("Depth: " + maxDepth / 2, DepthText(join));
                 join.DepthUp(0);
                 Assert.Equal("Depth: 0", DepthText(join));
@@ -251,13 +251,13 @@ namespace TopDownRPGLike.Tests
         private static EquipPurchase Shop(Player player)
         {
             player.SpawnEquipScreen(true, 1, 0);
-            return Get<EquipPurchase>(player, "m_EquipScreen");
+            return Level.Get<EquipPurchase>(player, "m_EquipScreen");
         }
 
         private static void Select(EquipPurchase shop, int column, int row)
         {
             typeof(EquipPurchase).GetField("m_iHighlightedIndex", ANY).SetValue(shop, column);
-            Get<int[]>(shop, "m_SelectedIndex")[column] = row;
+            Level.Get<int[]>(shop, "m_SelectedIndex")[column] = row;
         }
 
         private static PlayerWeapon Weapon(WeaponTypes type, int physical)
@@ -299,12 +299,7 @@ namespace TopDownRPGLike.Tests
 
         private static string DepthText(Screens.JoinScreen join)
         {
-            return Get<string>(Get<object>(join, "depthButton"), "m_text");
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, ANY).GetValue(owner);
+            return Level.Get<string>(Level.Get<object>(join, "depthButton"), "m_text");
         }
     }
 }
