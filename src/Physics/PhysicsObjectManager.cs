@@ -65,7 +65,8 @@ namespace Physics
         }
 
         /// <summary>
-        /// The most contact points found for one touching pair (OptMenu: 4 to 20).
+        /// The most contact points for one touching pair (OptMenu: 4 to 20), handed to the
+        /// simulator, which computes none.
         /// </summary>
         public static int Contacts
         {

@@ -161,8 +161,8 @@ namespace TopDownRPGLike
             SoundManager.Initialize(Content);
             Skeleton.CharacterResourceManager.Initialize(Content);
 
-            // Nothing is pushed onto the stack here. Update and Draw call Last() on the stack,
-            // which throws if it is still empty when the first frame runs.
+            // Each screen pushes itself onto the stack as it is built, so the splash lies over the
+            // join room when the first frame runs.
             new Screens.JoinScreen();
             new Screens.SplashScreen(5000);
 

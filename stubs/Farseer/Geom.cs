@@ -1,6 +1,7 @@
 // Stand-in for Farseer Physics 2's collision shapes (FarseerGames.FarseerPhysics.Collisions):
-// Geom, CollisionCategory, CollisionEventHandler, Contact and ContactList. Written from the
-// game's calls, not from Farseer's source.
+// Geom, CollisionCategory, CollisionEventHandler and ContactList. No contact points are
+// computed: no handler in the game reads them. Written from the game's calls, not from
+// Farseer's source.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -31,28 +32,10 @@ namespace FarseerGames.FarseerPhysics.Collisions
     public delegate bool CollisionEventHandler(Geom geom1, Geom geom2, ContactList contactList);
 
     /// <summary>
-    /// One point where two geoms overlap; Normal points from the first geom to the second and
-    /// Separation is minus the overlap depth.
+    /// What the handlers are handed for an overlapping pair: always empty, since no handler in
+    /// the game reads contact points.
     /// </summary>
-    public struct Contact
-    {
-        public Vector2 Position;
-        public Vector2 Normal;
-        public float Separation;
-
-        public Contact(Vector2 position, Vector2 normal, float separation)
-        {
-            Position = position;
-            Normal = normal;
-            Separation = separation;
-        }
-    }
-
-    /// <summary>
-    /// The contacts of one overlapping pair in a step, at most the simulator's
-    /// MaxContactsToDetect.
-    /// </summary>
-    public class ContactList : List<Contact>
+    public class ContactList
     {
     }
 
@@ -284,33 +267,6 @@ namespace FarseerGames.FarseerPhysics.Collisions
                 float f = Vector2.Dot(v, axis);
                 min = Math.Min(min, f);
                 max = Math.Max(max, f);
-            }
-        }
-
-        /// <summary>
-        /// Fills the list with the corners of each geom that lie inside the other, at most max of
-        /// them; when no corner is inside (edges crossing), the point midway between the two
-        /// positions stands for the contact.
-        /// </summary>
-        internal static void FindContacts(Geom a, Geom b, Vector2 normal, float depth, ContactList contacts, int max)
-        {
-            foreach (Vector2 v in a.m_vWorld)
-            {
-                if (contacts.Count < max && b.Contains(v))
-                {
-                    contacts.Add(new Contact(v, normal, -depth));
-                }
-            }
-            foreach (Vector2 v in b.m_vWorld)
-            {
-                if (contacts.Count < max && a.Contains(v))
-                {
-                    contacts.Add(new Contact(v, normal, -depth));
-                }
-            }
-            if (contacts.Count == 0 && max > 0)
-            {
-                contacts.Add(new Contact((a.Position + b.Position) / 2, normal, -depth));
             }
         }
 

@@ -47,7 +47,8 @@ namespace FarseerGames.FarseerPhysics
         }
 
         /// <summary>
-        /// The most contact points handed to the handlers for one pair.
+        /// The most contact points for one pair, kept as a plain value for the options menu: no
+        /// contact points are computed, so it changes nothing.
         /// </summary>
         public int MaxContactsToDetect
         {
@@ -146,7 +147,6 @@ namespace FarseerGames.FarseerPhysics
                         continue;
                     }
                     ContactList contacts = new ContactList();
-                    Geom.FindContacts(a, b, vNormal, fDepth, contacts, m_iMaxContacts);
                     // Both handlers always hear of the overlap; either one can cancel the push.
                     bool bPush = true;
                     if (a.OnCollision != null)

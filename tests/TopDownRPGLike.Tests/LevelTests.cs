@@ -12,8 +12,8 @@ using Xunit;
 namespace TopDownRPGLike.Tests
 {
     /// <summary>
-    /// Playing a level: the start exit builds it, and the keys drive the sword, the bow, the items
-    /// and a player's death.
+    /// Playing a level: the join room's StartGame builds it, and the keys drive the sword, the
+    /// bow, the items and a player's death.
     /// </summary>
     [Collection("Game")]
     public class LevelTests
@@ -28,7 +28,7 @@ namespace TopDownRPGLike.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        public void WalkingIntoTheStartExitBuildsALevelThatRuns(int players)
+        public void StartGameBuildsALevelThatRuns(int players)
         {
             Screens.StartScreen level = Level.Start(m_game, players);
             Map.MapBuilder map = Level.Get<Map.MapBuilder>(level, "mapBuilder");
@@ -168,20 +168,27 @@ namespace TopDownRPGLike.Tests
         }
     }
 
-    /// <summary>Starting a level through the join room, and reaching into it.</summary>
+    /// <summary>
+    /// Starting a level through the join room, and reaching into it: the helpers every test
+    /// class uses.
+    /// </summary>
     internal static class Level
     {
         /// <summary>
-        /// Joins the players in a new join room (with no saved gear, so no stash screen comes
-        /// first) and puts player 1 on the start exit; runs frames until the level is built.
+        /// Deletes the saves, joins the players and starts their level with the join room's own
+        /// StartGame (with no saved gear, so no stash screen comes first).
         /// </summary>
         public static Screens.StartScreen Start(GameFixture game, int players)
         {
-            Directory.CreateDirectory(game.SaveRoot);
-            foreach (string file in Directory.GetFiles(game.SaveRoot, "EquipmentDefinition*", SearchOption.AllDirectories))
-            {
-                File.Delete(file);
-            }
+            DeleteSaves(game);
+            Join(game, players).StartGame();
+            game.Frames(2);
+            return game.Top<Screens.StartScreen>();
+        }
+
+        /// <summary>A new join room with these players joined (keyboard sets 0 and 1).</summary>
+        public static Screens.JoinScreen Join(GameFixture game, int players)
+        {
             Screens.JoinScreen join = game.NewJoinRoom();
             game.Frames(40);
             game.Press(Keys.Space);
@@ -190,15 +197,17 @@ namespace TopDownRPGLike.Tests
                 game.Press(Keys.NumPad0);
             }
             game.Frames(3);
-            Renderer.RenderSprite bg = Get<Renderer.RenderSprite>(join, "m_bg");
-            StartTests.GetPlayer(join, 0).Position = bg.Position - bg.SurfaceScale / 2 + new Vector2(540, 760);
-            for (int i = 0; i < 300 && !(Game1.PeekScreen() is Screens.StartScreen); i++)
+            return join;
+        }
+
+        /// <summary>Deletes every player's save of gear, coins and depth.</summary>
+        public static void DeleteSaves(GameFixture game)
+        {
+            Directory.CreateDirectory(game.SaveRoot);
+            foreach (string file in Directory.GetFiles(game.SaveRoot, "EquipmentDefinition*.sav", SearchOption.AllDirectories))
             {
-                game.Frames(1);
+                File.Delete(file);
             }
-            Screens.StartScreen level = game.Top<Screens.StartScreen>();
-            game.Frames(2);
-            return level;
         }
 
         /// <summary>Clears the level's enemies and moves the players into a 3x3-cell open area.</summary>

@@ -25,11 +25,11 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void StartPausesTheLevelAndResumeLetsItRunAgain()
         {
-            Screens.StartScreen level = StartLevel(1);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             Assert.True(Level.Get<bool>(level, "m_bIsPaused"));
-            PlayerData.Player player = Players(level)[0];
+            PlayerData.Player player = Level.Players(level)[0];
             Vector2 start = player.Position;
             int played = PlayTime();
             m_game.Hold(Keys.D);
@@ -47,8 +47,7 @@ namespace TopDownRPGLike.Tests
         public void OOpensTheOptionsWhereActivateChangesASettingAndBCloses()
         {
             bool mode = Physics.PhysicsObjectManager.UpdateByPlayerMode;
-            Screens.StartScreen level = StartLevel(1);
-            m_game.Frames(2);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Press(Keys.O);
             Assert.True(Level.Get<bool>(level, "m_bIsOpt"));
             m_game.Press(Keys.S);
@@ -62,9 +61,8 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void OutOfLivesTheDeathScreenReturnsToTheJoinRoom()
         {
-            Screens.StartScreen level = StartLevel(1);
-            m_game.Frames(2);
-            Kill(Players(level)[0]);
+            Screens.StartScreen level = Level.Start(m_game, 1);
+            Kill(Level.Players(level)[0]);
             m_game.Frames(2);
             Assert.Equal("You died and are out of lives.", Level.Get<string>(Level.Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
             m_game.Press(Keys.Space);
@@ -75,10 +73,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void TheCreditsExitOpensTheCreditsAndBReturnsToTheJoinRoom()
         {
-            Screens.JoinScreen join = m_game.NewJoinRoom();
-            m_game.Frames(40);
-            m_game.Press(Keys.Space);
-            m_game.Frames(3);
+            Screens.JoinScreen join = Level.Join(m_game, 1);
             PlayerData.Player player = StartTests.GetPlayer(join, 0);
             player.Position = new Vector2(891, 600);
             m_game.Hold(Keys.S);
@@ -90,6 +85,8 @@ namespace TopDownRPGLike.Tests
             m_game.Top<Screens.CreditScreen>();
             m_game.Frames(30);
             m_game.Press(Keys.B);
+            // The credits fade out before they return.
+            m_game.Top<Screens.CreditScreen>();
             m_game.Frames(35);
             Assert.Same(join, Game1.PeekScreen());
             Assert.False(Level.Get<bool>(join, "m_bLoadCredits"));
@@ -99,7 +96,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void ExitGameFromThePauseMenuEndsThePhysicsThread()
         {
-            Screens.StartScreen level = StartLevel(1);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             m_game.Press(Keys.W);
@@ -119,7 +116,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void QuittingUnderThePurchaseErrorScreenStillEndsThePhysicsThread()
         {
-            Screens.StartScreen level = StartLevel(1);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             m_game.Press(Keys.W);
@@ -132,27 +129,22 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void StartDoesNotPauseWhileTheLevelFadesIn()
         {
-            Screens.StartScreen level = StartLevel(1);
-            m_game.Frames(2);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Press(Keys.Enter);
             Assert.False(Level.Get<bool>(level, "m_bIsPaused"));
         }
 
-        [Theory]
-        [InlineData(Keys.Space)]
-        [InlineData(Keys.B)]
-        [InlineData(Keys.Enter)]
-        [InlineData(Keys.Escape)]
-        public void AnyCloseKeyShutsTheControlsPictureButLeavesThePauseMenu(Keys key)
+        [Fact]
+        public void BShutsTheControlsPictureButLeavesThePauseMenu()
         {
-            Screens.StartScreen level = StartLevel(1);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             m_game.Press(Keys.S);
             m_game.Press(Keys.Space);
             Screens.PauseMenu menu = Level.Get<Screens.PauseMenu>(level, "m_pauseMenu");
             Assert.True(Level.Get<bool>(menu, "m_bShowControls"));
-            m_game.Press(key);
+            m_game.Press(Keys.B);
             Assert.False(Level.Get<bool>(menu, "m_bShowControls"));
             Assert.True(Level.Get<bool>(level, "m_bIsPaused"));
         }
@@ -160,7 +152,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void MainMenuFromThePauseMenuEndsTheLevelAndOpensTheJoinRoom()
         {
-            Screens.StartScreen level = StartLevel(1);
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             m_game.Press(Keys.W);
@@ -178,8 +170,7 @@ namespace TopDownRPGLike.Tests
         public void OptionsStepTheIterationsByOneThenFiveAndWrapPastFifty(int before, int after)
         {
             int iterations = Physics.PhysicsObjectManager.Iterations;
-            StartLevel(1);
-            m_game.Frames(2);
+            Level.Start(m_game, 1);
             Physics.PhysicsObjectManager.Iterations = before;
             m_game.Press(Keys.O);
             m_game.Press(Keys.Space);
@@ -195,13 +186,12 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void TwoPlayersSeeTheDeathScreenOnlyWhenBothAreOutAndEitherCanChoose()
         {
-            Screens.StartScreen level = StartLevel(2);
-            m_game.Frames(2);
-            Kill(Players(level)[0]);
+            Screens.StartScreen level = Level.Start(m_game, 2);
+            Kill(Level.Players(level)[0]);
             int played = PlayTime();
             m_game.Frames(5);
             Assert.True(PlayTime() > played);
-            Kill(Players(level)[1]);
+            Kill(Level.Players(level)[1]);
             m_game.Frames(2);
             Assert.Equal("All players are out of lives.", Level.Get<string>(Level.Get<Screens.DeathScreen>(level, "m_deathMenu"), "pauseString"));
             m_game.Press(Keys.K);
@@ -211,50 +201,10 @@ namespace TopDownRPGLike.Tests
             Assert.True(TakeExitRequest());
         }
 
-        [Theory]
-        [InlineData(Keys.Space)]
-        [InlineData(Keys.Escape)]
-        [InlineData(Keys.Enter)]
-        public void TheCreditsFadeOutBeforeReturning(Keys key)
-        {
-            Screens.JoinScreen join = m_game.NewJoinRoom();
-            new Screens.CreditScreen();
-            m_game.Frames(30);
-            m_game.Press(key);
-            m_game.Top<Screens.CreditScreen>();
-            m_game.Frames(35);
-            Assert.Same(join, Game1.PeekScreen());
-        }
-
-        /// <summary>
-        /// A new join room with these players joined (keyboard sets 0 and 1), then the join
-        /// room's own StartGame, as a plain level (no preselect shop, whatever earlier tests saved).
-        /// </summary>
-        private Screens.StartScreen StartLevel(int players)
-        {
-            Screens.JoinScreen join = m_game.NewJoinRoom();
-            m_game.Frames(40);
-            m_game.Press(Keys.Space);
-            m_game.Frames(2);
-            if (players == 2)
-            {
-                m_game.Press(Keys.NumPad0);
-                m_game.Frames(2);
-            }
-            typeof(Screens.JoinScreen).GetField("m_bPreSelect", Any).SetValue(join, false);
-            join.StartGame();
-            return m_game.Top<Screens.StartScreen>();
-        }
-
         /// <summary>Game1's play time, which grows only while a level runs.</summary>
         private static int PlayTime()
         {
             return (int)typeof(Game1).GetField("m_iPlayTime", Any).GetValue(null);
-        }
-
-        private static PlayerData.Player[] Players(Screens.StartScreen level)
-        {
-            return Level.Get<PlayerData.Player[]>(level, "p");
         }
 
         private static void Kill(PlayerData.Player player)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -14,7 +13,8 @@ namespace TopDownRPGLike.Tests
 {
     /// <summary>
     /// Leaving a level: the loot screen, the shop (EquipPurchase) and its rules, the save record,
-    /// the next level two depths on, and the depth button a later join builds from the save.
+    /// the next level two depths on, the win screen after the last, and the depth button a later
+    /// join builds from the save.
     /// </summary>
     [Collection("Game")]
     public class NextLevelTests
@@ -30,15 +30,8 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void ALevelLeftThroughLootAndShopIsSavedAndTheNextLevelStartsWithItsGear()
         {
-            DeleteSaves();
-            Screens.JoinScreen join = m_game.NewJoinRoom();
-            m_game.Frames(40);
-            m_game.Press(Keys.Space);
-            m_game.Frames(3);
-            join.StartGame();
-            m_game.Frames(2);
-            Screens.StartScreen level = m_game.Top<Screens.StartScreen>();
-            Player player = Level.Get<Player[]>(level, "p")[0];
+            Screens.StartScreen level = Level.Start(m_game, 1);
+            Player player = Level.Players(level)[0];
             player.AwardCoins(500);
             PlayerWeapon bow = Weapon(WeaponTypes.WEAP_BOW, 30);
             PlayerWeapon sword = Weapon(WeaponTypes.WEAP_SWORD, 7);
@@ -62,14 +55,14 @@ namespace TopDownRPGLike.Tests
                 m_game.Press(key);
             }
             Assert.True(player.HasCompletedShop);
-            for (int i = 0; i < 120 && Level.Get<Player[]>(level, "p")[0] == player; i++)
+            for (int i = 0; i < 120 && Level.Players(level)[0] == player; i++)
             {
                 m_game.Frames(1);
             }
 
             Assert.Same(level, m_game.Top<Screens.StartScreen>());
             Assert.Equal(2, Game1.GetCurrentLevel());
-            Player next = Level.Get<Player[]>(level, "p")[0];
+            Player next = Level.Players(level)[0];
             Assert.NotSame(player, next);
             Assert.Equal(400 + sword.CoinValue(), next.Coins);
             Assert.Equal(500 + sword.CoinValue(), next.GlobalCoins);
@@ -83,6 +76,51 @@ namespace TopDownRPGLike.Tests
             Assert.Equal(new[] { (int)WeaponTypes.WEAP_BOW }, save.m_lWeaponTypes);
             Assert.Equal(new[] { (int)ArmorTypes.ARMOR_BOOTS }, save.m_lArmorTypes);
             Assert.Equal(armor.Properties.GetDefenseProperties(), save.m_lArmorProperties[0]);
+        }
+
+        /// <summary>
+        /// From the depth before the last (a save at internal depth 98, out of trial), the exit
+        /// and the shop lead to the win screen, which lets A back to the join room only after its
+        /// five-second wait.
+        /// </summary>
+        [Fact]
+        public void LeavingTheLastDepthOpensTheWinScreenWhichReturnsToTheJoinRoomAfterItsWait()
+        {
+            Level.DeleteSaves(m_game);
+            PlayerSaveData saved = new PlayerSaveData();
+            saved.SetLevel(98);
+            bool retrieving;
+            saved.SaveData(Game1.GetStorageDevice(out retrieving), 0);
+            Guide.IsTrialMode = false;
+            try
+            {
+                Level.Join(m_game, 1).StartGame();
+                m_game.Frames(2);
+                Screens.StartScreen level = m_game.Top<Screens.StartScreen>();
+                Assert.Equal(98, Game1.GetCurrentLevel());
+                Player player = Level.Players(level)[0];
+                player.Position = Level.Get<Vector2>(Level.Get<object>(level, "mapBuilder"), "m_vEndPoint");
+                m_game.Frames(60);
+                m_game.Press(Keys.Space);
+                m_game.Press(Keys.Enter);
+                for (int i = 0; i < 120 && !(Game1.PeekScreen() is Screens.WinScreen); i++)
+                {
+                    m_game.Frames(1);
+                }
+                Screens.WinScreen win = m_game.Top<Screens.WinScreen>();
+                Assert.Equal(100, Load(0).GetLevel());
+
+                m_game.Press(Keys.Space);
+                Assert.Same(win, Game1.PeekScreen());
+                Level.Set(win, "spawnTimer", 5001);
+                m_game.Press(Keys.Space);
+                m_game.Top<Screens.JoinScreen>();
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+                Level.DeleteSaves(m_game);
+            }
         }
 
         [Theory]
@@ -173,7 +211,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void TheSaveRecordRoundTripsGearCoinsAndLevelPerPlayer()
         {
-            DeleteSaves();
+            Level.DeleteSaves(m_game);
             PlayerSaveData save = new PlayerSaveData();
             PlayerWeapon bow = Weapon(WeaponTypes.WEAP_BOW, 4);
             bow.Properties.SetProperty(AttackProperties.VAMPIRE, 2.5f, 0);
@@ -209,7 +247,7 @@ namespace TopDownRPGLike.Tests
         [InlineData(8, 4, 8)]
         public void AJoinSetsTheDepthButtonToTheDeepestSavedLevelAndItWraps(int level1, int level2, int maxDepth)
         {
-            DeleteSaves();
+            Level.DeleteSaves(m_game);
             int[] levels = { level1, level2 };
             for (int i = 0; i < 2; i++)
             {
@@ -222,11 +260,7 @@ namespace TopDownRPGLike.Tests
             Guide.IsTrialMode = false;
             try
             {
-                Screens.JoinScreen join = m_game.NewJoinRoom();
-                m_game.Frames(40);
-                m_game.Press(Keys.Space);
-                m_game.Press(Keys.NumPad0);
-                m_game.Frames(2);
+                Screens.JoinScreen join = Level.Join(m_game, 2);
                 Assert.Equal(new[] { "Net Worth: 100", "Net Worth: 101" }, Level.Get<string[]>(join, "netWorths").Take(2));
                 Assert.Equal(maxDepth, Level.Get<int>(join, "max_depth"));
                 Assert.Equal("Depth: " + maxDepth / 2, DepthText(join));
@@ -238,7 +272,7 @@ namespace TopDownRPGLike.Tests
             finally
             {
                 Guide.IsTrialMode = true;
-                DeleteSaves();
+                Level.DeleteSaves(m_game);
             }
         }
 
@@ -283,18 +317,6 @@ namespace TopDownRPGLike.Tests
             save.LoadData(device, container, controller);
             container.Dispose();
             return save;
-        }
-
-        private void DeleteSaves()
-        {
-            string folder = Path.Combine(m_game.SaveRoot, "MegaMonsterManiaStorage");
-            if (Directory.Exists(folder))
-            {
-                foreach (string file in Directory.GetFiles(folder, "EquipmentDefinition*.sav"))
-                {
-                    File.Delete(file);
-                }
-            }
         }
 
         private static string DepthText(Screens.JoinScreen join)

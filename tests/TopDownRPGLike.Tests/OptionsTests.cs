@@ -34,7 +34,7 @@ namespace TopDownRPGLike.Tests
                 Game1.SaveGlobalOptions();
                 m_game.Frames(1);
                 Game1.SetOptionsDefault();
-                new TrialTests(m_game).Join();
+                Level.Join(m_game, 1);
                 Assert.True((bool)GetStatic("m_bMessageDisplayed"));
                 Assert.Equal(3, GetStatic("m_iMessageDisplayMinute"));
                 Assert.Equal(2, Game1.GetTimePlayed());
@@ -69,7 +69,7 @@ namespace TopDownRPGLike.Tests
             SetStatic("m_iMessageDisplayMinute", 4);
             try
             {
-                new TrialTests(m_game).Join();
+                Level.Join(m_game, 1);
                 Assert.False((bool)GetStatic("m_bMessageDisplayed"));
                 Assert.Equal(8, GetStatic("m_iMessageDisplayMinute"));
             }
@@ -83,7 +83,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void ThePromptOpensOnceAfterTheMessageMinuteAndSpaceDismissesItAfterFiveSeconds()
         {
-            Screens.StartScreen level = new TrialTests(m_game).StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             Game1.SetOptionsDefault();
             SetStatic("m_iPlayTime", 8 * 60 * 1000 - 50);
             try

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -27,7 +26,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void UpsellShowsFromDepthTwoInTrialAndGoesWhenTheTrialEnds()
         {
-            Screens.StartScreen level = StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             NextLevel(level);
             m_game.Frames(2);
             m_game.Top<Screens.StartScreen>();
@@ -49,7 +48,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void PurchaseFromTheUpsellIsRefusedWithItsErrorScreenAndBGoesBackToTheGame()
         {
-            Screens.StartScreen level = StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             NextLevel(level);
             NextLevel(level);
             m_game.Top<Screens.UpsellScreen>();
@@ -64,13 +63,13 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void AFailedSaveAfterTheShopShowsItsErrorScreenAndAClosesIt()
         {
-            Screens.StartScreen level = StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             // A folder where the player's save file goes makes the write throw.
             string blocked = Path.Combine(OptionsTests.Storage(m_game), "EquipmentDefinitionPlayer1.sav");
             Directory.CreateDirectory(blocked);
             try
             {
-                PlayerData.Player player = Players(level)[0];
+                PlayerData.Player player = Level.Players(level)[0];
                 player.HasPassed = true;
                 m_game.Frames(90);
                 m_game.Press(Keys.Space);
@@ -89,7 +88,7 @@ namespace TopDownRPGLike.Tests
         [Fact]
         public void ATrialLevelAtShownDepthThreeIsAPyramidWithTheUpsellAgain()
         {
-            Screens.StartScreen level = StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             NextLevel(level);
             NextLevel(level);
             m_game.Press(Keys.B);
@@ -113,21 +112,21 @@ namespace TopDownRPGLike.Tests
             try
             {
                 Guide.IsTrialMode = trial;
-                Screens.JoinScreen join = Join();
+                Screens.JoinScreen join = Level.Join(m_game, 1);
                 Assert.Equal(maxDepth, typeof(Screens.JoinScreen).GetField("max_depth", ANY).GetValue(join));
                 Assert.Equal(maxDepth, typeof(Screens.JoinScreen).GetField("depth", ANY).GetValue(join));
             }
             finally
             {
                 Guide.IsTrialMode = true;
-                DeletePlayerSaves();
+                Level.DeleteSaves(m_game);
             }
         }
 
         [Fact]
         public void ThePauseMenusPurchaseEntryShowsTheSameErrorAndGoesWhenTheTrialEnds()
         {
-            Screens.StartScreen level = StartLevel();
+            Screens.StartScreen level = Level.Start(m_game, 1);
             m_game.Frames(70);
             m_game.Press(Keys.Enter);
             for (int i = 0; i < 4; i++)
@@ -167,24 +166,6 @@ namespace TopDownRPGLike.Tests
             Assert.Equal(closes, !(Game1.PeekScreen() is Screens.GenericErrScreen));
         }
 
-        /// <summary>A join room with player one joined, then its level started, as with no save of gear.</summary>
-        internal Screens.StartScreen StartLevel()
-        {
-            DeletePlayerSaves();
-            Join().StartGame();
-            m_game.Frames(2);
-            return m_game.Top<Screens.StartScreen>();
-        }
-
-        internal Screens.JoinScreen Join()
-        {
-            Screens.JoinScreen join = m_game.NewJoinRoom();
-            m_game.Frames(40);
-            m_game.Press(Keys.Space);
-            m_game.Frames(3);
-            return join;
-        }
-
         /// <summary>
         /// Builds the next level as Update does: holding the lock that keeps the physics thread out.
         /// </summary>
@@ -196,23 +177,9 @@ namespace TopDownRPGLike.Tests
             gate.Set();
         }
 
-        internal static PlayerData.Player[] Players(Screens.StartScreen level)
-        {
-            return (PlayerData.Player[])typeof(Screens.StartScreen).GetField("p", ANY).GetValue(level);
-        }
-
         internal static string Message(Screens.GenericErrScreen screen)
         {
             return (string)typeof(Screens.GenericErrScreen).GetField("m_message", ANY).GetValue(screen);
-        }
-
-        private void DeletePlayerSaves()
-        {
-            Directory.CreateDirectory(m_game.SaveRoot);
-            foreach (string file in Directory.GetFiles(m_game.SaveRoot, "EquipmentDefinition*.sav", SearchOption.AllDirectories))
-            {
-                File.Delete(file);
-            }
         }
     }
 }
