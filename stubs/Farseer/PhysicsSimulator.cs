@@ -16,6 +16,9 @@ namespace FarseerGames.FarseerPhysics
     /// </summary>
     public class PhysicsSimulator
     {
+        // Every handler gets this one list: it stays empty, since no contact points are computed.
+        private static readonly ContactList m_noContacts = new ContactList();
+
         private List<Body> m_lBodies;
         private List<Geom> m_lGeoms;
         private List<Geom> m_lActive;
@@ -140,22 +143,20 @@ namespace FarseerGames.FarseerPhysics
                     {
                         continue;
                     }
-                    Vector2 vNormal;
-                    float fDepth;
-                    if (!Geom.Intersect(a, b, out vNormal, out fDepth))
+                    // Solve measures the overlap again, so only whether there is one counts here.
+                    if (!Geom.Intersect(a, b, out _, out _))
                     {
                         continue;
                     }
-                    ContactList contacts = new ContactList();
                     // Both handlers always hear of the overlap; either one can cancel the push.
                     bool bPush = true;
                     if (a.OnCollision != null)
                     {
-                        bPush &= a.OnCollision(a, b, contacts);
+                        bPush &= a.OnCollision(a, b, m_noContacts);
                     }
                     if (b.OnCollision != null)
                     {
-                        bPush &= b.OnCollision(b, a, contacts);
+                        bPush &= b.OnCollision(b, a, m_noContacts);
                     }
                     if (bPush && !a.IsSensor && !b.IsSensor)
                     {
