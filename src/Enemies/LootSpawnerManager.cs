@@ -45,6 +45,7 @@ namespace Enemies
                     m_spawners[i].Initialize(numCoins, target, source);
                     return m_spawners[i];
                 }
+            m_spawners[0].Initialize(numCoins, target, source);
             return m_spawners[0];
         }
     }

@@ -344,8 +344,9 @@ namespace Enemies
             {
 
                 // Queued hits are applied only while enabled. Hits received while disabled wait in
-                // the list until the enemy is enabled again.
-                for (int i = 0; i < m_lDamages.Count; i++)
+                // the list until the enemy is enabled again. Hits after a deadly one are dropped,
+                // so the enemy dies once.
+                for (int i = 0; i < m_lDamages.Count && IsAlive(); i++)
                 {
                     DamageInner(m_lDamages[i]);
                 }

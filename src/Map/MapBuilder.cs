@@ -187,7 +187,7 @@ namespace Map {
                         else if ( numAround == 5 && ( i == 0 || j == 0 || i == 99 || j == 99 ) ) {
                             specialImg = true;
                         }
-                        if( numAround == 3 && ( i == j ) && ( i == 0 || i == 99 ) ) {
+                        if( numAround == 3 && ( i == 0 || i == 99 ) && ( j == 0 || j == 99 ) ) {
                             specialImg = true;
                         }
                         

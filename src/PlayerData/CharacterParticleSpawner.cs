@@ -163,7 +163,7 @@ namespace PlayerData
             pos -= m_spr.Origin;
             // Turns the offset by the sprite's rotation. At rotation 0, local X maps to (-1, 0)
             // and Y maps to (0, 1).
-            return m_spr.Position + pos.X * new Vector2(-(float)Math.Cos(m_spr.Rotation), (float)Math.Sin(m_spr.Rotation)) + pos.Y * new Vector2(-(float)Math.Sin(m_spr.Rotation), (float)Math.Cos(m_spr.Rotation));
+            return m_spr.Position + pos.X * new Vector2(-(float)Math.Cos(m_spr.Rotation), -(float)Math.Sin(m_spr.Rotation)) + pos.Y * new Vector2(-(float)Math.Sin(m_spr.Rotation), (float)Math.Cos(m_spr.Rotation));
         }
     }
 }

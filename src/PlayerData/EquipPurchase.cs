@@ -430,8 +430,8 @@ namespace PlayerData
                 return "";
             }
 
-            // A ring with a free slot adds to everything equipped instead of replacing anything.
-            // equip already holds the full new total, except the first equipped ring.
+            // A ring with a free slot adds to everything equipped instead of replacing anything,
+            // so its gain is its own defence.
             if (armor.Type == Weapons.ArmorTypes.ARMOR_RING && countTypeEquipped != 2)
             {
                 if (armor.Properties.GetDefenseProperty(p) == 0)
@@ -439,7 +439,7 @@ namespace PlayerData
                     return "";
                 }
 
-                return "  /  +" + equip + " def";
+                return "  /  +" + (int)armor.Properties.GetDefenseProperty(p) + " def";
             }
 
             // A negative difference already carries its own minus sign, so no "+" is added.

@@ -107,9 +107,9 @@ namespace Screens
                 {
                     c = Color.Cyan;
                 }
-                // Buttons are measured with Font1 but drawn with Font2. Each one sits 70 pixels
-                // below the previous, starting at the camera centre.
-                SceneRenderer.DrawString(fonts.Font2, buttons[i], SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.Font1, buttons[i]) / 2, -i * 70), c, 7000);
+                // Buttons are measured and drawn with Font2. Each one sits 70 pixels below the
+                // previous, starting at the camera centre.
+                SceneRenderer.DrawString(fonts.Font2, buttons[i], SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.Font2, buttons[i]) / 2, -i * 70), c, 7000);
             }
         }
 

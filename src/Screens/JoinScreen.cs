@@ -320,16 +320,17 @@ namespace Screens
             {
                 try
                 {
-                    StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage");
-                    for (int i = 0; i < 4; i++)
+                    using (StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
                     {
-                        if (this.m_bPlayerActive[i])
+                        for (int i = 0; i < 4; i++)
                         {
-                            data.Add(new Weapons.PlayerSaveData());
-                            data.Last().LoadData(storageDevice, storageContainer, i);
+                            if (this.m_bPlayerActive[i])
+                            {
+                                data.Add(new Weapons.PlayerSaveData());
+                                data.Last().LoadData(storageDevice, storageContainer, i);
+                            }
                         }
                     }
-                    storageContainer.Dispose();
                 }
                 catch (Exception)
                 {
@@ -583,13 +584,13 @@ namespace Screens
 
                         try
                         {
-                            StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage");
-
                             Weapons.PlayerSaveData sData = new Weapons.PlayerSaveData();
-                            sData.LoadData(storageDevice, storageContainer, this.m_iActivatePlayer);
+                            using (StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                            {
+                                sData.LoadData(storageDevice, storageContainer, this.m_iActivatePlayer);
+                            }
                             netWorth = sData.GetCoins();
                             this.netWorths[this.m_iActivatePlayer] = "Net Worth: " + netWorth;
-                            storageContainer.Dispose();
                             int oldMax = this.max_depth;
                             // The saved level is clamped to at most 99 and never lowers the
                             // maximum already loaded for an earlier player. In trial mode it is

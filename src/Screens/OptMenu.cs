@@ -142,7 +142,7 @@ namespace Screens
                 {
                     c = Color.Cyan;
                 }
-                SceneRenderer.DrawString(fonts.MainFont, buttons[i], SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.BigFont, buttons[i]) / 2, -i * 70), c, 7000);
+                SceneRenderer.DrawString(fonts.MainFont, buttons[i], SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.MainFont, buttons[i]) / 2, -i * 70), c, 7000);
             }
         }
 

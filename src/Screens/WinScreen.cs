@@ -100,9 +100,12 @@ namespace Screens
                     ControlManager.PressedStart(i))
                 {
                     // Any of the four controllers can leave, but only after 5000 ms on this
-                    // screen.
+                    // screen, and the screen is left once.
                     if (spawnTimer > 5000)
+                    {
                         ExitMainMenu();
+                        return;
+                    }
                 }
             }
         }

@@ -606,15 +606,16 @@ namespace TopDownRPGLike
                             saveData.MessageDisplayed = m_bMessageDisplayed;
                             saveData.MessageDisplayMinute = m_iMessageDisplayMinute;
                             saveData.TimePlayed = m_iTimePlayed;
-                            StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage");
-                            string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
-                            // FileMode.Create replaces any earlier save file.
-                            FileStream stream = System.IO.File.Open(file, FileMode.Create);
-                            XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
-                            serializer.Serialize(stream, saveData);
-                            stream.Close();
-
-                            container.Dispose();
+                            using (StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                            {
+                                string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
+                                // FileMode.Create replaces any earlier save file.
+                                using (FileStream stream = System.IO.File.Open(file, FileMode.Create))
+                                {
+                                    XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
+                                    serializer.Serialize(stream, saveData);
+                                }
+                            }
                         }
                         if (!isRetrieving)
                         {
@@ -643,35 +644,36 @@ namespace TopDownRPGLike
                 {
                     try
                     {
-                        StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage");
-                        string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
-                        // Saving is allowed as soon as the container opens, even when no save file
-                        // exists yet or the file then fails to read.
-                        m_bCanSave = true;
-                        if (System.IO.File.Exists(file))
+                        using (StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
                         {
-                            FileStream stream = System.IO.File.Open(file, FileMode.Open);
-                            optionSet saveData = new optionSet();
-                            XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
-                            saveData = (optionSet)serializer.Deserialize(stream);
-                            if (saveData.SaveVersion == 1)
+                            string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
+                            // Saving is allowed as soon as the container opens, even when no save
+                            // file exists yet or the file then fails to read.
+                            m_bCanSave = true;
+                            if (System.IO.File.Exists(file))
                             {
-                                m_bMessageDisplayed = saveData.MessageDisplayed;
-                                m_iMessageDisplayMinute = saveData.MessageDisplayMinute;
-                                m_iTimePlayed = saveData.TimePlayed;
+                                using (FileStream stream = System.IO.File.Open(file, FileMode.Open))
+                                {
+                                    optionSet saveData = new optionSet();
+                                    XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
+                                    saveData = (optionSet)serializer.Deserialize(stream);
+                                    if (saveData.SaveVersion == 1)
+                                    {
+                                        m_bMessageDisplayed = saveData.MessageDisplayed;
+                                        m_iMessageDisplayMinute = saveData.MessageDisplayMinute;
+                                        m_iTimePlayed = saveData.TimePlayed;
+                                    }
+                                    else
+                                    {
+                                        SetOptionsDefault();
+                                    }
+                                }
                             }
                             else
                             {
                                 SetOptionsDefault();
                             }
-                            stream.Close();
                         }
-                        else
-                        {
-                            SetOptionsDefault();
-                        }
-
-                        container.Dispose();
                     }
                     catch (Exception)
                     {

@@ -114,8 +114,8 @@ namespace Weapons
                 else if (m_spr.Alpha > 0)
                 {
                     // Past its range the projectile no longer collides and fades from alpha 1 to 0
-                    // over 0.2 s.
-                    m_spr.Alpha -= gameTime.FractionOfSecond / FADEOUT_SPEED;
+                    // over 0.2 s, a step's share of the frame at a time.
+                    m_spr.Alpha -= gameTime.FractionOfSecond / steps / FADEOUT_SPEED;
                     if (m_spr.Alpha <= 0)
                     {
                         m_spr.Alpha = 0;

@@ -88,6 +88,58 @@ namespace TopDownRPGLike.Tests
         }
 
         /// <summary>
+        /// Two hits queued in one frame, the first of them deadly: the enemy dies once.
+        /// </summary>
+        [Fact]
+        public void AnEnemyKilledByTheFirstOfTwoHitsInAFrameDiesOnce()
+        {
+            Screens.StartScreen level = Level.Start(m_game, 1);
+            Player player = Level.Arena(m_game, level)[0];
+            EnemyBase enemy = Level.Spawn(level, ENEMY_TYPES.SKELETON, player.Position + new Vector2(0, 250));
+            enemy.Health = 5;
+            int deaths = Game1.GetEnemiesDestroyed();
+            for (int i = 0; i < 2; i++)
+            {
+                ObjectProperties hit = new ObjectProperties(player, null);
+                hit.SetProperty(AttackProperties.PHYSICAL, 10, 0);
+                enemy.Damage(hit);
+            }
+            m_game.Frames(2);
+
+            Assert.DoesNotContain(enemy, Level.Enemies(level));
+            Assert.Equal(deaths + 1, Game1.GetEnemiesDestroyed());
+        }
+
+        /// <summary>
+        /// A doll launcher fires on the shared doll clock, also when it is built with no shooting
+        /// time of its own.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(Enemies.Attachabales.ProjectileLauncher))]
+        [InlineData(typeof(Enemies.Attachabales.FixedAngleProjectileLauncher))]
+        public void ADollLauncherWithNoShootingTimeFiresOnTheDollClock(System.Type launcherType)
+        {
+            Level.Start(m_game, 1);
+            EnemyBase doll = EnemySpawner.GenerateEnemy(ENEMY_TYPES.DOLLFACE, new Vector2(5000, 5000));
+            Renderer.SpriteImage img = Renderer.SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
+            Enemies.Attachabales.Attachment launcher = (Enemies.Attachabales.Attachment)System.Activator.CreateInstance(
+                launcherType, doll, 0, 900f, 1000f, Vector2.Zero, 0f, img, Vector2.Zero, true);
+            System.Reflection.FieldInfo clock = launcherType.GetField("m_iDollTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            int shots = Level.Projectiles().Count;
+            clock.SetValue(null, 1001);
+            try
+            {
+                launcher.Update(new TimeTracker(), Vector2.UnitY);
+            }
+            finally
+            {
+                clock.SetValue(null, 0);
+            }
+
+            Assert.Equal(shots + 1, Level.Projectiles().Count);
+        }
+
+        /// <summary>
         /// The player who did most damage (poison counting for whoever poisoned, as it ticks) gets
         /// the coins and the drops; the other gets nothing, though the last blow was theirs.
         /// </summary>

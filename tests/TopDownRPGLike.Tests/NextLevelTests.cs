@@ -195,6 +195,31 @@ namespace TopDownRPGLike.Tests
             Assert.Equal(equipped - worn, player.OldArmor.Count);
         }
 
+        /// <summary>
+        /// With a ring slot free, the shop shows a ring's own defence as its gain, whatever else
+        /// is worn; a third ring is compared with the ring it would replace.
+        /// </summary>
+        [Theory]
+        [InlineData(1, "  /  +3 def")]
+        [InlineData(2, "  /   +1 def")]
+        public void TheShopShowsWhatARingWouldAddToTheDefence(int rings, string gain)
+        {
+            Player player = NewPlayer();
+            player.OldArmor.Add(Armor(ArmorTypes.ARMOR_CHEST, 0, 4));
+            for (int i = 0; i < rings; i++)
+            {
+                player.OldArmor.Add(Armor(ArmorTypes.ARMOR_RING, 0, 2));
+            }
+            EquipPurchase shop = Shop(player);
+            for (int i = 0; i <= rings; i++)
+            {
+                Select(shop, 0, 0);
+                shop.EquipItem();
+            }
+
+            Assert.Equal(gain, shop.PropertyText(Armor(ArmorTypes.ARMOR_RING, 0, 3), AttackProperties.FIRE));
+        }
+
         [Theory]
         [InlineData(WeaponTypes.WEAP_SWORD, 30f, 5.5f, 55)]
         [InlineData(WeaponTypes.WEAP_BOW, 30f, 5.5f, 45)]
@@ -301,10 +326,11 @@ namespace TopDownRPGLike.Tests
             return new PlayerWeapon(type, 2, props, false, false);
         }
 
-        private static PlayerArmor Armor(ArmorTypes type, int physical)
+        private static PlayerArmor Armor(ArmorTypes type, int physical, int fire = 0)
         {
             ObjectProperties props = new ObjectProperties(null, null);
             props.SetProperty(AttackProperties.PHYSICAL, 0, physical);
+            props.SetProperty(AttackProperties.FIRE, 0, fire);
             return new PlayerArmor(type, 1, props, false);
         }
 

@@ -46,10 +46,15 @@ namespace TopDownRPGLike.Tests
             }
         }
 
+        /// <summary>
+        /// Version 0 stands for no file at all, -1 for a damaged one; either way the options can
+        /// be saved again after the join.
+        /// </summary>
         [Theory]
         [InlineData(2)]
         [InlineData(0)]
-        public void AJoinGivesTheDefaultsForAnOtherVersionOrMissingOptionsFile(int version)
+        [InlineData(-1)]
+        public void AJoinGivesTheDefaultsForAnOtherVersionMissingOrDamagedOptionsFile(int version)
         {
             Game1.optionSet options = new Game1.optionSet();
             options.SaveVersion = version;
@@ -57,13 +62,16 @@ namespace TopDownRPGLike.Tests
             options.MessageDisplayMinute = 5;
             string file = Path.Combine(Storage(m_game), "PlaytestReview.sav");
             File.Delete(file);
-            // Version 0 stands for no file at all.
             if (version > 0)
             {
                 using (FileStream stream = File.Open(file, FileMode.Create))
                 {
                     new XmlSerializer(typeof(Game1.optionSet)).Serialize(stream, options);
                 }
+            }
+            else if (version < 0)
+            {
+                File.WriteAllText(file, "<optionSet><SaveVersion>1");
             }
             SetStatic("m_bMessageDisplayed", true);
             SetStatic("m_iMessageDisplayMinute", 4);
@@ -72,6 +80,9 @@ namespace TopDownRPGLike.Tests
                 Level.Join(m_game, 1);
                 Assert.False((bool)GetStatic("m_bMessageDisplayed"));
                 Assert.Equal(8, GetStatic("m_iMessageDisplayMinute"));
+                Game1.SaveGlobalOptions();
+                m_game.Frames(1);
+                Assert.Equal(8, ReadOptionsFile().MessageDisplayMinute);
             }
             finally
             {
@@ -98,10 +109,9 @@ namespace TopDownRPGLike.Tests
                 Assert.Same(level, m_game.Top<Screens.StartScreen>());
                 m_game.Frames(3);
                 Assert.Same(level, m_game.Top<Screens.StartScreen>());
-                using (FileStream stream = File.OpenRead(OptionsFile()))
-                {
-                    Assert.True(((Game1.optionSet)new XmlSerializer(typeof(Game1.optionSet)).Deserialize(stream)).MessageDisplayed);
-                }
+                Game1.optionSet saved = ReadOptionsFile();
+                Assert.True(saved.MessageDisplayed);
+                Assert.True(saved.TimePlayed > 0);
             }
             finally
             {
@@ -119,9 +129,12 @@ namespace TopDownRPGLike.Tests
             return Directory.GetDirectories(game.SaveRoot).Single();
         }
 
-        private string OptionsFile()
+        private Game1.optionSet ReadOptionsFile()
         {
-            return Directory.GetFiles(m_game.SaveRoot, "PlaytestReview.sav", SearchOption.AllDirectories).Single();
+            using (FileStream stream = File.OpenRead(Directory.GetFiles(m_game.SaveRoot, "PlaytestReview.sav", SearchOption.AllDirectories).Single()))
+            {
+                return (Game1.optionSet)new XmlSerializer(typeof(Game1.optionSet)).Deserialize(stream);
+            }
         }
 
         private void DeleteOptionsFile()

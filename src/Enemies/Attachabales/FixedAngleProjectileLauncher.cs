@@ -61,11 +61,11 @@ namespace Enemies.Attachabales
             // 3 s of flight / 0.5 s + 1 = 7.
             int numProjectiles = (int)Math.Ceiling(projectileRange / projectileSpeed  / (shootTime / 1000.0f) + 1);
             
-            // A wait of zero or less means no timed fire and no pool; the doll path still calls
-            // GetProjectile, which then needs m_projectiles set.
+            // A wait of zero or less means no timed fire and an empty pool, which the doll path
+            // grows through GetProjectile.
+            m_projectiles = new List<Weapons.PointProjectile>();
             if (m_iShootWait > 0)
             {
-                m_projectiles = new List<Weapons.PointProjectile>();
                 for (int i = 0; i < numProjectiles; i++)
                 {
                     Renderer.RenderSprite sprite = new Renderer.RenderSprite(m_img, e.Position + offset, DepthConsts.PROJECTILE_DEPTH);

@@ -130,7 +130,7 @@ namespace Screens
                             if (m_iPauseIndex == i)
                                 write = Color.Cyan;
                             SceneRenderer.DrawString(fonts.MenuFont, buttons[i],
-                                SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.Arial, buttons[i]) / 2, 100 - i * 70), write, DepthConsts.HUDHEALTH_DEPTH + 6000);
+                                SceneRenderer.GetCameraPosition() - new Vector2(SceneRenderer.GetStringWidth(fonts.MenuFont, buttons[i]) / 2, 100 - i * 70), write, DepthConsts.HUDHEALTH_DEPTH + 6000);
                     }
             }
 
@@ -172,7 +172,7 @@ namespace Screens
                 {
                     m_iParticleTimer -= PART_SPAWN_TIME;
 
-                    float width = SceneRenderer.GetStringWidth(fonts.Arial, buttons[m_iPauseIndex]);
+                    float width = SceneRenderer.GetStringWidth(fonts.MenuFont, buttons[m_iPauseIndex]);
                     float direction = SceneRenderer.GetRand(0, (float)Math.PI * 2);
                     Color col = new Color(SceneRenderer.GetRand(0, 1),
                         SceneRenderer.GetRand(0, 1), SceneRenderer.GetRand(0, 1));

@@ -74,27 +74,23 @@ namespace Weapons
             // file name.
             if (!playerName.Equals(""))
             {
-                StorageContainer MegaContainer = device.OpenContainer("MegaMonsterManiaStorage");
+                using (StorageContainer MegaContainer = device.OpenContainer("MegaMonsterManiaStorage"))
+                {
+                    // One file per player name, so players with the same name share one save.
+                    string filename = Path.Combine(MegaContainer.Path, "EquipmentDefinition" + playerName + ".sav");
 
-                // One file per player name, so players with the same name share one save.
-                string filename = Path.Combine(MegaContainer.Path, "EquipmentDefinition" + playerName + ".sav");
+                    // Open the file, creating it if necessary; it is closed when the block ends
 
-                // Open the file, creating it if necessary
+                    using (FileStream stream = File.Open(filename, FileMode.Create))
+                    {
+                        // Convert the object to XML data and put it in the stream
 
-                FileStream stream = File.Open(filename, FileMode.Create);
+                        XmlSerializer serializer = new XmlSerializer(typeof(PlayerSaveData));
 
-                // Convert the object to XML data and put it in the stream
-
-                XmlSerializer serializer = new XmlSerializer(typeof(PlayerSaveData));
-
-                // FileMode.Create truncates any older save before this one is written.
-                serializer.Serialize(stream, this);
-
-                // Close the file
-
-                stream.Close();
-
-                MegaContainer.Dispose();
+                        // FileMode.Create truncates any older save before this one is written.
+                        serializer.Serialize(stream, this);
+                    }
+                }
             }
         }
         public void LoadData(StorageDevice device, StorageContainer container, int index)
@@ -108,28 +104,26 @@ namespace Weapons
 
                 if (File.Exists(filename))
                 {
-                    // Open the file
-                    FileStream stream = File.Open(filename, FileMode.Open);
+                    // Open the file; it is closed when the block ends, also when reading fails
+                    using (FileStream stream = File.Open(filename, FileMode.Open))
+                    {
+                        // Read the data from the file
+                        XmlSerializer serializer = new XmlSerializer(typeof(PlayerSaveData));
 
-                    // Read the data from the file
-                    XmlSerializer serializer = new XmlSerializer(typeof(PlayerSaveData));
+                        // Fields are copied from the loaded record into this one; if no file
+                        // exists, the current values stay unchanged.
+                        PlayerSaveData plySaveData =
+                            (PlayerSaveData)serializer.Deserialize(stream);
 
-                    // Fields are copied from the loaded record into this one; if no file exists,
-                    // the current values stay unchanged.
-                    PlayerSaveData plySaveData =
-                        (PlayerSaveData)serializer.Deserialize(stream);
-
-                    m_lWeaponTypes = plySaveData.m_lWeaponTypes;
-                    m_lWeaponSubTypes = plySaveData.m_lWeaponSubTypes;
-                    m_lWeaponProperties = plySaveData.m_lWeaponProperties;
-                    m_lArmorTypes = plySaveData.m_lArmorTypes;
-                    m_lArmorSubTypes = plySaveData.m_lArmorSubTypes;
-                    m_lArmorProperties = plySaveData.m_lArmorProperties;
-                    m_iCoins = plySaveData.m_iCoins;
-                    m_iLevelReached = plySaveData.m_iLevelReached;
-
-                    // Close the file
-                    stream.Close();
+                        m_lWeaponTypes = plySaveData.m_lWeaponTypes;
+                        m_lWeaponSubTypes = plySaveData.m_lWeaponSubTypes;
+                        m_lWeaponProperties = plySaveData.m_lWeaponProperties;
+                        m_lArmorTypes = plySaveData.m_lArmorTypes;
+                        m_lArmorSubTypes = plySaveData.m_lArmorSubTypes;
+                        m_lArmorProperties = plySaveData.m_lArmorProperties;
+                        m_iCoins = plySaveData.m_iCoins;
+                        m_iLevelReached = plySaveData.m_iLevelReached;
+                    }
                 }
             }
         }

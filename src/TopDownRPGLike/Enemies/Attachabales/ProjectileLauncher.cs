@@ -81,11 +81,11 @@ namespace Enemies.Attachabales
             // Pool size is the number of shots alive at once plus one, e.g. range 600, speed 300,
             // shootTime 500 ms gives 600/300/0.5 + 1 = 5.
             int num = (int)Math.Ceiling(projectileRange / projectileSpeed / (shootTime / 1000f) + 1);
-            // With shootTime zero or less, no pool is created and UpdateShoot never fires for a
-            // non-doll launcher.
+            // With shootTime zero or less the pool starts empty, and UpdateShoot never fires for a
+            // non-doll launcher; a doll launcher grows it as it fires.
+            m_projectiles = new List<PointProjectile>();
             if (m_iShootWait>0)
             {
-                m_projectiles = new List<PointProjectile>();
                 for (int i = 0; i < num; i++)
                 {
                     RenderSprite spr = new RenderSprite(m_img, 
