@@ -13,11 +13,11 @@ namespace Enemies
         public BlockTrail(Vector2 pos)
         {
             m_properties.SetProperty(PlayerData.AttackProperties.PHYSICAL, 12, 0);
-            List<Vector2> temp = new List<Vector2>();
-            temp.Add(new Vector2(8, 0));
-            temp.Add(new Vector2(0, 31));
-            temp.Add(new Vector2(17, 31));
-            Vertices verts = new Vertices(temp);
+            List<Vector2> points = new List<Vector2>();
+            points.Add(new Vector2(8, 0));
+            points.Add(new Vector2(0, 31));
+            points.Add(new Vector2(17, 31));
+            Vertices verts = new Vertices(points);
             // The origin comes from the subdivided triangle's centroid, so the 18x32 sprite lines
             // up with the shape.
             verts.SubDivideEdges(10);

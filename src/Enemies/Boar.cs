@@ -39,16 +39,16 @@ namespace Enemies
             points.Add(new Vector2(0f, 34));
             points.Add(new Vector2(-4.5f, 0f));
 
-            PhysicalRepresentation newPoints = PhysicsObjectManager.CreatePhysicalRepresentation(points, pos, PhysicsObjectManager.WallCollisionGroup());
+            PhysicalRepresentation tusk = PhysicsObjectManager.CreatePhysicalRepresentation(points, pos, PhysicsObjectManager.WallCollisionGroup());
             // The tusk must not collide with its own body, or the rigid attachment would push
             // against itself.
-            newPoints.GetGeom().IgnoreCollisionWith(m_lBlock[0].GetGeom());
-            newPoints.SetCollisionHandler(new CollisionEventHandler(TuskCollisionHandler));
-            newPoints.Position = pos + new Vector2(20, 42);
-            newPoints.Rotation = (float)Math.PI / 8;
+            tusk.GetGeom().IgnoreCollisionWith(m_lBlock[0].GetGeom());
+            tusk.SetCollisionHandler(new CollisionEventHandler(TuskCollisionHandler));
+            tusk.Position = pos + new Vector2(20, 42);
+            tusk.Rotation = (float)Math.PI / 8;
 
-            m_lBlock.Add(newPoints);
-            newPoints.RigidAttach(m_lBlock[0]);
+            m_lBlock.Add(tusk);
+            tusk.RigidAttach(m_lBlock[0]);
 
             // Each tusk sprite is drawn slightly behind the previous sprite, so the tusks appear
             // under the body.
@@ -57,14 +57,14 @@ namespace Enemies
 
             m_lSprCharacter.Add(character);
 
-            newPoints = PhysicsObjectManager.CreatePhysicalRepresentation(points, pos, PhysicsObjectManager.WallCollisionGroup());
-            newPoints.GetGeom().IgnoreCollisionWith(m_lBlock[0].GetGeom());
-            newPoints.SetCollisionHandler(new CollisionEventHandler(TuskCollisionHandler));
-            newPoints.Position = pos + new Vector2(45, 42);
-            newPoints.Rotation = -(float)Math.PI / 8;
+            tusk = PhysicsObjectManager.CreatePhysicalRepresentation(points, pos, PhysicsObjectManager.WallCollisionGroup());
+            tusk.GetGeom().IgnoreCollisionWith(m_lBlock[0].GetGeom());
+            tusk.SetCollisionHandler(new CollisionEventHandler(TuskCollisionHandler));
+            tusk.Position = pos + new Vector2(45, 42);
+            tusk.Rotation = -(float)Math.PI / 8;
 
-            m_lBlock.Add(newPoints);
-            newPoints.RigidAttach(m_lBlock[0]);
+            m_lBlock.Add(tusk);
+            tusk.RigidAttach(m_lBlock[0]);
 
             character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(927, 989, 9, 34), Vector2.Zero, character.Depth - 0.001f);
             character.Origin = new Vector2(0, -character.SurfaceScale.Y / 2);

@@ -17,27 +17,27 @@ namespace Enemies
         public Bull(Vector2 pos)
         {
             m_properties.SetProperty(PlayerData.AttackProperties.PHYSICAL, 30, 0);
-            List<Vector2> temp = new List<Vector2>();
-            temp.Add(new Vector2(31, 19));
-            temp.Add(new Vector2(68, 19));
-            temp.Add(new Vector2(84, 51));
-            temp.Add(new Vector2(84, 86));
-            temp.Add(new Vector2(16, 86));
-            temp.Add(new Vector2(16, 51));
-            Vertices verts = new Vertices(temp);
+            List<Vector2> points = new List<Vector2>();
+            points.Add(new Vector2(31, 19));
+            points.Add(new Vector2(68, 19));
+            points.Add(new Vector2(84, 51));
+            points.Add(new Vector2(84, 86));
+            points.Add(new Vector2(16, 86));
+            points.Add(new Vector2(16, 51));
+            Vertices verts = new Vertices(points);
             // The sprite origin is offset from the polygon centroid so the image lines up with the
             // collision shape rather than its bounding box centre.
             Vector2 origin = verts.GetCentroid();
             RenderSprite spr = SpriteManager.GetSprite("images/fullspritesheet",new Rectangle(484,892,100,132),Vector2.Zero,DepthConsts.ENEMY_DEPTH);
             spr.Origin = origin-(spr.SurfaceScale/2);
             Initialize(pos,spr,verts,8000,2000,3000,200000,120,BASE_ATTACK_SPEED);
-            temp = new List<Vector2>();
-            temp.Add(new Vector2(16, 56));
-            temp.Add(new Vector2(0, 104));
-            temp.Add(new Vector2(12, 131));
-            temp.Add(new Vector2(9, 110));
-            temp.Add(new Vector2(34, 63));
-            verts = new Vertices(temp);
+            points = new List<Vector2>();
+            points.Add(new Vector2(16, 56));
+            points.Add(new Vector2(0, 104));
+            points.Add(new Vector2(12, 131));
+            points.Add(new Vector2(9, 110));
+            points.Add(new Vector2(34, 63));
+            verts = new Vertices(points);
             // Subdividing to edges of at most 10 units gives the narrow tusk polygon enough
             // vertices for collision to register along its length.
             verts.SubDivideEdges(10);
@@ -57,13 +57,13 @@ namespace Enemies
             // without visible art.
             spr = SpriteManager.GetSprite("images/fullspritesheet",new Rectangle(524,995,2,2),Vector2.Zero,spr.Depth-0.001f);
             m_lSprCharacter.Add(spr);
-            temp = new List<Vector2>();
-            temp.Add(new Vector2(84, 56));
-            temp.Add(new Vector2(100, 104));
-            temp.Add(new Vector2(88, 131));
-            temp.Add(new Vector2(91, 110));
-            temp.Add(new Vector2(66, 63));
-            verts = new Vertices(temp);
+            points = new List<Vector2>();
+            points.Add(new Vector2(84, 56));
+            points.Add(new Vector2(100, 104));
+            points.Add(new Vector2(88, 131));
+            points.Add(new Vector2(91, 110));
+            points.Add(new Vector2(66, 63));
+            verts = new Vertices(points);
             verts.SubDivideEdges(10);
             physRep = Physics.PhysicsObjectManager.CreatePhysicalRepresentation(verts, pos, Physics.PhysicsObjectManager.WallCollisionGroup());
             physRep.GetGeom().IgnoreCollisionWith(m_lBlock[0].GetGeom());

@@ -13,7 +13,7 @@ using Physics;
 namespace Enemies
 {
     /// <summary>
-    /// The only basic enemy here that leaps. Its leap inertia of 60000 is applied once every
+    /// Leaps like Boar, Bull and Frog. Its leap inertia of 60000 is applied once every
     /// BASE_ATTACK_SPEED ms.
     /// </summary>
     public class Bunny : SteadyMover

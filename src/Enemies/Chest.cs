@@ -97,8 +97,8 @@ namespace Enemies
                     true,
                     Color.White,
                     Color.White,
-                    (float)m_coin.GetPageRect().Width,
-                    (float)m_coin.GetPageRect().Width,
+                    m_coin.GetPageRect().Width,
+                    m_coin.GetPageRect().Width,
                     false,
                     new Vector2(0, 1000));
             }

@@ -31,34 +31,34 @@ namespace Enemies
             }
 
             RenderSprite character;
-            SpriteImage p;
+            SpriteImage projectileImg;
             if (element == AttackProperties.FIRE)
             {
                 character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(594, 585, 64, 64), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
 
-                p = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(484, 269, 24, 24));
+                projectileImg = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(484, 269, 24, 24));
             }
             else if (element == AttackProperties.ICE)
             {
                 character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(593, 654, 64, 64), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
 
-                p = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(478, 232, 25, 27));
+                projectileImg = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(478, 232, 25, 27));
             }
             else if (element == AttackProperties.POISON)
             {
 
                 character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(593, 723, 64, 64), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
-                p = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(446, 231, 27, 26));
+                projectileImg = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(446, 231, 27, 26));
             }
             else
             {
                 character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(739, 960, 64, 64), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
-                p = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
+                projectileImg = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
             }
 
             Initialize(pos, character, new Vector2(64, 64), 800f, 1300f, BASE_ATTACK_SPEED, 0f, 100, BASE_ATTACK_SPEED);
             // The launcher sits 32 below the center, which is the edge of the 64x64 body.
-            AddAttachment(new Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500f, 1000f, new Vector2(0, 32), 0f, p, Vector2.Zero));
+            AddAttachment(new Attachabales.ProjectileLauncher(this, BASE_ATTACK_SPEED, 500f, 1000f, new Vector2(0, 32), 0f, projectileImg, Vector2.Zero));
         }
     }
 }

@@ -262,8 +262,8 @@ namespace Enemies
 
         protected void UpdateHomeTile()
         {
-            // Tiles are 200 units wide. For example, (450, 130) becomes tile (2, 0).
-            m_vHomeTile = m_lSprCharacter[0].Position / 200f;
+            // Tiles are CELL_SIZE (200) units wide. For example, (450, 130) becomes tile (2, 0).
+            m_vHomeTile = m_lSprCharacter[0].Position / Map.MapBuilder.CELL_SIZE;
             m_vHomeTile.X = (int) m_vHomeTile.X;
             m_vHomeTile.Y = (int) m_vHomeTile.Y;
         }
@@ -325,7 +325,7 @@ namespace Enemies
             // Attack scales by 10 + 5 * startLevel/100, so startLevel 100 gives x15. Defence is
             // unchanged. This scales current values, so a second call compounds.
             float startVal = 10 + 5 * (startLevel / 100f);
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < (int)AttackProperties.MAX_PROPERTY; i++)
                 m_properties.SetProperty((AttackProperties)i, attackProps[i] * startVal, defenseProps[i]);
 
             // Goes through Health so starting health grows too.
@@ -383,14 +383,14 @@ namespace Enemies
             {
                 PlayerWeapon newWeapon = new PlayerWeapon(WeaponTypes.WEAP_SWORD, m_iLevel);
                 float[] props = newWeapon.Properties.GetAttackProperties();
-                bool enabled = false;
+                bool isMagic = false;
                 // The flag is set when any property past index 0 is positive.
                 for (int i = 1; i < props.Length; i++)
                 {
                     if (props[i] > 0)
-                        enabled = true;
+                        isMagic = true;
                 }
-                loot.AddItem(newWeapon, enabled);
+                loot.AddItem(newWeapon, isMagic);
                 awardedPlayer.AwardWeapon(newWeapon);
             }
             else if (random < .2f * lootMod)

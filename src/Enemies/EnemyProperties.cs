@@ -13,9 +13,9 @@ namespace Enemies
         {
             m_startLevel = 100;
             m_cost = cost;
-            m_levels = new List<int>[5];
-            m_probabilities = new List<float>[5];
-            for (int type = 0; type < 5; type++)
+            m_levels = new List<int>[(int)LEVEL_TYPES.MAX_TYPE];
+            m_probabilities = new List<float>[(int)LEVEL_TYPES.MAX_TYPE];
+            for (int type = 0; type < (int)LEVEL_TYPES.MAX_TYPE; type++)
             {
                 m_levels[type] = new List<int>();
                 m_probabilities[type] = new List<float>();

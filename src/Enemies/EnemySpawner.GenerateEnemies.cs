@@ -22,7 +22,7 @@ namespace Enemies
                 levelType = LEVEL_TYPES.FOREST;
             // One weight per enemy index 0 to 40; index j is cast to ENEMY_TYPES below, so this
             // order must match the enum.
-            float[] enemyList = new float[41];
+            float[] weights = new float[(int)ENEMY_TYPES.MAX_ENEMY];
             // The remapped number is also passed to SetLevelNum, so a level 5 enemy is built as
             // level 15.
             if (levelNum > 99)
@@ -34,25 +34,24 @@ namespace Enemies
                 //make forest levels much harder
                 levelNum = 15;
             // Total weight, the upper bound of the random draw.
-            float numtot = 0f;
+            float totalWeight = 0f;
             int i;
-            for (i = 0; i < enemyList.Count(); ++i)
+            for (i = 0; i < weights.Count(); ++i)
             {
-                float p = m_properties[i].Probability(levelNum, levelType);
-                numtot += p;
-                enemyList[i] = p;
+                float weight = m_properties[i].Probability(levelNum, levelType);
+                totalWeight += weight;
+                weights[i] = weight;
             }
-            bool bdone = true;
-            while (bdone && cost > 0)
+            while (cost > 0)
             {
-                // Roulette pick: walk the running sum until it passes n. With weights 1 and 3 the
-                // total is 4, and n = 2.5 picks index 1.
-                float n = SceneRenderer.GetRand(0, numtot);
-                float numsum = 0;
-                for (int j = 0; j < enemyList.Count(); ++j)
+                // Roulette pick: walk the running sum until it passes roll. With weights 1 and 3
+                // the total is 4, and roll = 2.5 picks index 1.
+                float roll = SceneRenderer.GetRand(0, totalWeight);
+                float runningWeight = 0;
+                for (int j = 0; j < weights.Count(); ++j)
                 {
-                    numsum += enemyList[j];
-                    if (n < numsum)
+                    runningWeight += weights[j];
+                    if (roll < runningWeight)
                     {
                         // An X of -100 or below means no free spot is left, and nothing is
                         // spawned.

@@ -16,7 +16,7 @@ namespace Enemies
             m_properties.SetProperty(PlayerData.AttackProperties.POISON, 20, 30);
             RenderSprite spr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(200, 831, 22, 21), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
             spr.Origin = new Vector2(0, -0.5f);
-            // The 60000 setting is zero for most enemies; only Bull uses a larger value here.
+            // The 60000 leap inertia is zero for most enemies; Boar and Bull use larger values.
             Initialize(pos, spr,new Vector2(20,20),0,1500,400,60000,50,BASE_ATTACK_SPEED);
         }
     }

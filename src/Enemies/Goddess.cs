@@ -18,15 +18,15 @@ namespace Enemies
                 BASE_ATTACK_SPEED, 0f, 120, 1);
             
             // Launchers sit every tenth of pi (18 degrees) around a full circle.
-            for (float f = 0; f < 2 * System.Math.PI; f += (float)System.Math.PI * .1f)
+            for (float angle = 0; angle < 2 * System.Math.PI; angle += (float)System.Math.PI * .1f)
             {
-                FixedAngleProjectileLauncher p = new FixedAngleProjectileLauncher(this, 1, 300, 800, new Vector2(), f,
+                FixedAngleProjectileLauncher launcher = new FixedAngleProjectileLauncher(this, 1, 300, 800, new Vector2(), angle,
                     SpriteManager.GetImage("images/fullspritesheet",
                     new Rectangle(410, 270, 35, 35)), new Vector2());
                 // Staggers start timers by angle, so launchers fire in a rotating sweep rather
                 // than all together; pi/2 gives 250, pi gives 500.
-                p.Timer = (int)((f / (2 * System.Math.PI)) * 1000);
-                AddAttachment(p);
+                launcher.Timer = (int)((angle / (2 * System.Math.PI)) * 1000);
+                AddAttachment(launcher);
             }
         }
     }

@@ -31,8 +31,8 @@ namespace Enemies
         public LootSpawner()
         {
             // Starts complete so a fresh spawner reports not in use until Initialize is called.
-            this.m_bComplete = true;
-            this.m_coinSprite = SpriteManager.GetSprite(COIN_IMG, new Rectangle(965, 68, 16, 16), Vector2.Zero, 200f);
+            m_bComplete = true;
+            m_coinSprite = SpriteManager.GetSprite(COIN_IMG, new Rectangle(965, 68, 16, 16), Vector2.Zero, DepthConsts.LOOT_DEPTH);
             m_coinText = "";
             m_itemText = new List<string>(5);
             m_textColor = new List<Color>(5);
@@ -116,12 +116,12 @@ namespace Enemies
             c.A = (byte)(m_coinSprite.Alpha * 255);
             // Integer division: spawnID 250 adds 2, so spawners only separate in depth per hundred
             // IDs.
-            SceneRenderer.DrawString(fonts.Calibri12, m_coinText, m_coinSprite.Position + new Vector2(10, -10), c, 1600f + spawnID / 100);
+            SceneRenderer.DrawString(fonts.Calibri12, m_coinText, m_coinSprite.Position + new Vector2(10, -10), c, DepthConsts.LOOT_DEPTH_TEXT + spawnID / 100);
             for (int i = 0; i < m_itemText.Count; i++)
             {
                 c = m_textColor[i];
                 c.A = (byte)(m_coinSprite.Alpha * 255);
-                SceneRenderer.DrawString(fonts.Calibri12, m_itemText[i], m_coinSprite.Position + new Vector2(10, -10 - TEXT_SPACE * (i + 1)), c, 1600f + spawnID / 100);
+                SceneRenderer.DrawString(fonts.Calibri12, m_itemText[i], m_coinSprite.Position + new Vector2(10, -10 - TEXT_SPACE * (i + 1)), c, DepthConsts.LOOT_DEPTH_TEXT + spawnID / 100);
             }
         }
 

@@ -14,12 +14,12 @@ namespace Enemies
         public Mummy(Vector2 pos)
         {
             m_properties.SetProperty(PlayerData.AttackProperties.PHYSICAL, 25, 0);
-            List<Vector2> temp = new List<Vector2>();
-            temp.Add(new Vector2(12, 48));
-            temp.Add(new Vector2(36, 48));
-            temp.Add(new Vector2(48, 0));
-            temp.Add(new Vector2(0, 0));
-            Vertices verts = new Vertices(temp);
+            List<Vector2> points = new List<Vector2>();
+            points.Add(new Vector2(12, 48));
+            points.Add(new Vector2(36, 48));
+            points.Add(new Vector2(48, 0));
+            points.Add(new Vector2(0, 0));
+            Vertices verts = new Vertices(points);
             verts.SubDivideEdges(10);
             // The centroid is computed after subdividing, and the sprite origin is offset from it
             // to line up with the polygon.

@@ -30,12 +30,12 @@ namespace Enemies
 
             Initialize(pos, character, new Vector2(32, 32), 900f, 700f, BASE_ATTACK_SPEED, 0f, 60, BASE_ATTACK_SPEED);
 
-            SpriteImage p = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
+            SpriteImage projectileImg = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
             // These three launchers share the same image, range values and fire rate, so only the
             // angle and offset differ.
-            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(0, 16), 0, p, Vector2.Zero));
-            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(-14, 16), (float)-Math.PI / 4, p, Vector2.Zero));
-            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(14, 16), (float)Math.PI / 4, p, Vector2.Zero));
+            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(0, 16), 0, projectileImg, Vector2.Zero));
+            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(-14, 16), (float)-Math.PI / 4, projectileImg, Vector2.Zero));
+            AddAttachment(new Attachabales.ProjectileLauncher(this, 700, 600f, 1000f, new Vector2(14, 16), (float)Math.PI / 4, projectileImg, Vector2.Zero));
         }
     }
 }

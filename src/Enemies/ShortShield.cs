@@ -8,7 +8,7 @@ namespace Enemies
     public class ShortShield : Enemies.SteadyMover
     {
         /// <summary>
-        /// Body ringed by four spinning shields that share the same speed setting of 400.
+        /// Body ringed by four spinning shields that share the same damage wait of 400.
         /// </summary>
         public ShortShield(Vector2 pos)
         {

@@ -45,7 +45,7 @@ namespace Enemies
                 character = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(806, 992, 32, 32), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
             }
 
-            // It has the highest walk speed of these enemies, 2500, and no leap.
+            // Its walk speed of 2500 is second only to Bull's, and it has no leap.
             Initialize(pos, character, new Vector2(32, 32), 2500f, 2000f, BASE_ATTACK_SPEED, 0f, 30, BASE_ATTACK_SPEED);
         }
     }

@@ -83,10 +83,10 @@ namespace Enemies
             // sqrt(640*640 + 360*360) is about 734.4, so ENABLED_DIST becomes about 734 and
             // VISIBLE_DIST about 834. These are static, so every enemy that initializes overwrites
             // the values for all enemies.
-            float value = (float)Math.Sqrt(640 * 640 + 360 * 360);
+            float screenDiagonal = (float)Math.Sqrt(640 * 640 + 360 * 360);
 
-            ENABLED_DIST = value;
-            VISIBLE_DIST = value + 100;
+            ENABLED_DIST = screenDiagonal;
+            VISIBLE_DIST = screenDiagonal + 100;
 
             // The contact handler goes on the body just added, which is m_lBlock[0] when no block
             // was added before.
@@ -174,7 +174,7 @@ namespace Enemies
                 shootDir *= SceneRenderer.GetRand(100, 200);
 
                 AnimateParticle particle = ParticleManager.GetParticle();
-                particle.Initialize(m_bloodImage, m_lSprCharacter[0].Position, 101, (int)SceneRenderer.GetRand(700, 1300),
+                particle.Initialize(m_bloodImage, m_lSprCharacter[0].Position, DepthConsts.BLOOD_DEPTH, (int)SceneRenderer.GetRand(700, 1300),
                     shootDir, true, Color.White, Color.White, 10, 200, false, Vector2.Zero, SceneRenderer.GetRand(0, MathHelper.TwoPi), 0f, Vector2.Zero);
             }
         }
@@ -241,31 +241,29 @@ namespace Enemies
 
         private void UpdateEnabled()
         {
-            if (MapBuilder.IsInEnabledRange(this.m_vHomeTile))
+            if (MapBuilder.IsInEnabledRange(m_vHomeTile))
             {
                 // Squared distances are compared against squared limits so no square root is
                 // needed.
                 float dist2 = (Position - m_target.Position).LengthSquared();
-                float currDist = dist2;
 
                 if (dist2 <= ENABLED_DIST * ENABLED_DIST && m_target.IsAlive() && m_target.IsEnabled())
                 {
-                    this.Enabled = true;
+                    Enabled = true;
                 }
                 else
                 {
                     // Another player is searched for when the current target is out of range, dead
                     // or disabled. A negative distance means no player was found.
-                    m_target = PhysicsObjectManager.FindClosestPlayer(Position, VISIBLE_DIST, out currDist);
-                    dist2 = currDist;
+                    m_target = PhysicsObjectManager.FindClosestPlayer(Position, VISIBLE_DIST, out dist2);
 
                     if (dist2 > ENABLED_DIST * ENABLED_DIST || dist2 < 0)
                     {
-                        this.Enabled = false;
+                        Enabled = false;
                     }
                     else
                     {
-                        this.Enabled = true;
+                        Enabled = true;
                     }
                 }
 
@@ -273,11 +271,11 @@ namespace Enemies
                 // still drawn but frozen.
                 if (dist2 > VISIBLE_DIST * VISIBLE_DIST || dist2 < 0)
                 {
-                    this.Visible = false;
+                    Visible = false;
                 }
                 else
                 {
-                    this.Visible = true;
+                    Visible = true;
                 }
             }
             else
@@ -426,7 +424,7 @@ namespace Enemies
             // shorter.
             if (Math.Abs(m_lBlock[0].Rotation - m_fGoalAngle) < Math.PI)
             {
-                m_lBlock[0].Rotate((int)Math.Sign(m_fGoalAngle - m_lBlock[0].Rotation) * rotationToAdd * gameTime.FractionOfSecond);
+                m_lBlock[0].Rotate(Math.Sign(m_fGoalAngle - m_lBlock[0].Rotation) * rotationToAdd * gameTime.FractionOfSecond);
             }
             else
             {

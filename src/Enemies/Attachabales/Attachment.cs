@@ -74,7 +74,7 @@ namespace Enemies.Attachabales
                 // The category check keeps any geom that is not the player from being damaged.
                 if (g != null && g.CollisionCategories == PhysicsObjectManager.PlayerCollisionGroup())
                 {
-                    (PhysicsObjectManager.GetPlayer(g)).Damage(m_enemyRef.GetProperties());
+                    PhysicsObjectManager.GetPlayer(g).Damage(m_enemyRef.GetProperties());
                     //make it feel less punishing. Stops repeated hits
                     m_iDamageTimer = m_iDamageWait;
                 }

@@ -11,7 +11,7 @@ namespace Enemies.Attachabales
     /// </summary>
     public class FixedAngleProjectileLauncher : Attachment
     {
-        private const int m_iDollWait = 1000;
+        private const int DOLL_WAIT = 1000;
         
         private int m_iShootWait;
         private int m_iShootTimer;
@@ -37,12 +37,12 @@ namespace Enemies.Attachabales
         public FixedAngleProjectileLauncher(EnemyBase e, int shootTime, float projectileSpeed, float projectileRange, Vector2 offset, float angleDiff, Renderer.SpriteImage img, Vector2 imgOffset, bool isDoll)
             : base(e)
         {
-            this.Initialize(e, shootTime, projectileSpeed, projectileRange, offset, angleDiff, img, imgOffset, isDoll);
+            Initialize(e, shootTime, projectileSpeed, projectileRange, offset, angleDiff, img, imgOffset, isDoll);
         }
         public FixedAngleProjectileLauncher(EnemyBase e, int shootTime, float projectileSpeed, float projectileRange, Vector2 offset, float angleDiff, Renderer.SpriteImage img, Vector2 imgOffset)
             : base(e)
         {
-            this.Initialize(e, shootTime, projectileSpeed, projectileRange, offset, angleDiff, img, imgOffset, false);
+            Initialize(e, shootTime, projectileSpeed, projectileRange, offset, angleDiff, img, imgOffset, false);
         }
 
         public void Initialize(EnemyBase e, int shootTime, float projectileSpeed, float projectileRange, Vector2 offset, float angleDiff, Renderer.SpriteImage img, Vector2 imgOffset, bool isDoll)
@@ -98,8 +98,7 @@ namespace Enemies.Attachabales
         /// </summary>
         private Weapons.PointProjectile GetProjectile()
         {
-            int loop;
-            for (loop = 0; loop < m_projectiles.Count; loop++)
+            for (int loop = 0; loop < m_projectiles.Count; loop++)
             {
                 if (m_projectiles[loop].Destroyed)
                 {
@@ -117,9 +116,9 @@ namespace Enemies.Attachabales
         {
             // The subtraction runs before the add, so doll launchers see the timer above the wait
             // for a whole frame and fire that frame.
-            if (m_iDollTimer > m_iDollWait)
+            if (m_iDollTimer > DOLL_WAIT)
             {
-                m_iDollTimer -= m_iDollWait;
+                m_iDollTimer -= DOLL_WAIT;
             }
 
             m_iDollTimer += gameTime.ElapsedMilli;
@@ -133,7 +132,7 @@ namespace Enemies.Attachabales
 
             if (m_bIsDoll)
             {
-                if (m_iDollTimer > m_iDollWait)
+                if (m_iDollTimer > DOLL_WAIT)
                 {
                     Weapons.PointProjectile proj = GetProjectile();
                     Vector2 shootDir = Vector2.Zero;

@@ -18,7 +18,7 @@ namespace Enemies.Attachabales
     /// </summary>
     public class ProjectileLauncher : Attachment
     {
-        private const int m_iDollWait = 1000;
+        private const int DOLL_WAIT = 1000;
         
         int m_iShootWait = 0;
         int m_iShootTimer;
@@ -80,13 +80,13 @@ namespace Enemies.Attachabales
             m_fAngle = angleDiff;
             // Pool size is the number of shots alive at once plus one, e.g. range 600, speed 300,
             // shootTime 500 ms gives 600/300/0.5 + 1 = 5.
-            int num = (int)Math.Ceiling(projectileRange / projectileSpeed / (shootTime / 1000f) + 1);
+            int numProjectiles = (int)Math.Ceiling(projectileRange / projectileSpeed / (shootTime / 1000f) + 1);
             // With shootTime zero or less the pool starts empty, and UpdateShoot never fires for a
             // non-doll launcher; a doll launcher grows it as it fires.
             m_projectiles = new List<PointProjectile>();
             if (m_iShootWait>0)
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < numProjectiles; i++)
                 {
                     RenderSprite spr = new RenderSprite(m_img, 
                         e.Position + offset, DepthConsts.PROJECTILE_DEPTH);
@@ -132,8 +132,8 @@ namespace Enemies.Attachabales
         /// </summary>
         public static void UpdateDoll(TimeTracker gameTime)
         {
-            if (m_iDollTimer > m_iDollWait)
-                m_iDollTimer -= m_iDollWait;
+            if (m_iDollTimer > DOLL_WAIT)
+                m_iDollTimer -= DOLL_WAIT;
             
             m_iDollTimer += gameTime.ElapsedMilli;
         }
@@ -147,7 +147,7 @@ namespace Enemies.Attachabales
             {
                 // Doll launchers fire every update while the shared timer is above the wait, and
                 // never lower the timer themselves.
-                if (m_iDollTimer > m_iDollWait)
+                if (m_iDollTimer > DOLL_WAIT)
                 {
                     PointProjectile proj = GetProjectile();
                         Vector2 rotMove = Vector2.Zero;

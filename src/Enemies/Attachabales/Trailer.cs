@@ -87,7 +87,7 @@ namespace Enemies.Attachabales
                     if (m_lLiveTimer[i] > 0)
                     {
                         //Shrink that sucker
-                        m_lSprites[i].WidthScale = m_fStartWidth * ((float)m_lLiveTimer[i] / (float)m_iTimeAlive);
+                        m_lSprites[i].WidthScale = m_fStartWidth * (m_lLiveTimer[i] / (float)m_iTimeAlive);
 
                         //See if we should damage the player
                         Geom col = PhysicsObjectManager.GetPlayerCollision(m_lSprites[i].Position);
