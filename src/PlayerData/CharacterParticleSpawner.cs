@@ -95,30 +95,30 @@ namespace PlayerData
                 SpriteImage image = null;
 
                 // Cumulative bands in the fixed order ice, fire, poison, vamp.
-                float val = SceneRenderer.GetRand(0, m_fTotalProperties);
-                float test = m_fIcePower;
-                if (test > val)
+                float roll = SceneRenderer.GetRand(0, m_fTotalProperties);
+                float bandEnd = m_fIcePower;
+                if (bandEnd > roll)
                 {
                     image = sm_imageIce;
                 }
                 else
                 {
-                    test += m_fFirePower;
-                    if (test > val)
+                    bandEnd += m_fFirePower;
+                    if (bandEnd > roll)
                     {
                         image = sm_imageFire;
                     }
                     else
                     {
-                        test += m_fPoisonPower;
-                        if (test > val)
+                        bandEnd += m_fPoisonPower;
+                        if (bandEnd > roll)
                         {
                             image = sm_imagePoison;
                         }
                         else
                         {
-                            test += m_fVampPower;
-                            if (test > val)
+                            bandEnd += m_fVampPower;
+                            if (bandEnd > roll)
                             {
                                 image = sm_imageVamp;
                             }

@@ -891,7 +891,7 @@ namespace PlayerData
         {
             Vector2 currPos = new Vector2(-150, -250);
 
-            float boundColumn = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
+            float screenTop = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
 
             m_KeepButton.Position = camPos + currPos + new Vector2(0, -50);
             m_KeepButton.Draw(gameTime);
@@ -902,7 +902,7 @@ namespace PlayerData
                 // rows.
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[0]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime);
                 }
@@ -917,7 +917,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[1]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime);
                 }
@@ -932,7 +932,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[2]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime);
                 }
@@ -947,7 +947,7 @@ namespace PlayerData
         {
             Vector2 currPos = new Vector2(-150, -250);
 
-            float boundColumn = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
+            float screenTop = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
 
             m_KeepButton.Position = camPos + currPos + new Vector2(0, -50);
             m_KeepButton.Draw(gameTime);
@@ -956,7 +956,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[3]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime, false);
                 }
@@ -971,7 +971,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[4]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime, false);
                 }
@@ -986,7 +986,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[5]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime, false);
                 }
@@ -1001,7 +1001,7 @@ namespace PlayerData
         {
             Vector2 currPos = new Vector2(-150, -250);
 
-            float boundColumn = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
+            float screenTop = camPos.Y - SceneRenderer.GetScreenDim().Y / 2;
 
             m_HeldButton.Position = camPos + currPos + new Vector2(0, -50);
             m_HeldButton.Draw(gameTime);
@@ -1010,7 +1010,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[6]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime, true);
                 }
@@ -1025,7 +1025,7 @@ namespace PlayerData
             {
                 a.Position = camPos + currPos + new Vector2(0, m_offsets[7]);
                 currPos += new Vector2(0, 60);
-                if (a.Position.Y - boundColumn > 100 && a.Position.Y - boundColumn < 450)
+                if (a.Position.Y - screenTop > 100 && a.Position.Y - screenTop < 450)
                 {
                     a.Draw(gameTime, true);
                 }
@@ -1047,7 +1047,7 @@ namespace PlayerData
                 scale = 1.3f;
             }
 
-            SceneRenderer.DrawString(fonts.MenuText, m_coinText, camPos + currPos + new Vector2(-100, 50), Color.White, new Vector2(scale), 222f);
+            SceneRenderer.DrawString(fonts.MenuText, m_coinText, camPos + currPos + new Vector2(-100, 50), Color.White, new Vector2(scale), DepthConsts.TEXT_DEPTH);
         }
 
         public int CountColumn()
@@ -1580,11 +1580,8 @@ namespace PlayerData
                     //purchasing things
                     bool madeSale = false;
 
-                    int cost = 20;
-                        
-                    // Overwrites the 20 fallback. Stock entries always match one of GetItemCost's
-                    // priced types.
-                    cost = GetItemCost(m_lPurchasableItems[m_SelectedIndex[m_iHighlightedIndex]]);
+                    // Stock entries always match one of GetItemCost's priced types.
+                    int cost = GetItemCost(m_lPurchasableItems[m_SelectedIndex[m_iHighlightedIndex]]);
 
                     if (m_player.Coins >= cost)
                     {

@@ -19,10 +19,10 @@ namespace PlayerData
         {
             m_Player = playerOwner;
             m_Enemy = enemyOwner;
-            // Five slots, so every AttackProperties value cast to int must be 0 to 4 or the
-            // indexers throw.
-            m_fAttackPowers = new float[5];
-            m_fDefenses = new float[5];
+            // MAX_PROPERTY (5) slots, so every AttackProperties value cast to int must be 0 to 4
+            // or the indexers throw.
+            m_fAttackPowers = new float[(int)AttackProperties.MAX_PROPERTY];
+            m_fDefenses = new float[(int)AttackProperties.MAX_PROPERTY];
             m_bWasTrade = false;
             m_iLevelPower = 0;
         }

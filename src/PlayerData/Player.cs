@@ -222,7 +222,7 @@ namespace PlayerData
         public void InitBlinkTime()
         {
             m_iBlinkTime = 0;
-            m_iBlinkTimer = (int)SceneRenderer.GetRand(Player.BASE_HEALTH, 10000);
+            m_iBlinkTimer = (int)SceneRenderer.GetRand(2000, 10000);
         }
 
         public void Initialize(int controllerId, Vector2 pos, PlayerSaveData saveData, bool useFromStash, int levelReached)
@@ -237,11 +237,11 @@ namespace PlayerData
             m_bloodImage = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(626, 3, 28, 28));
             m_hurtSound = SoundManager.GetSoundEffect("sounds/hurt");
             m_reviveSound = SoundManager.GetSoundEffect("sounds/revive");
-            m_redPass = SpriteManager.GetSprite("images/whitesquare", new Vector2(), 1900f);
+            m_redPass = SpriteManager.GetSprite("images/whitesquare", new Vector2(), DepthConsts.REDOVERLAY_DEPTH);
             m_redPass.Color = Color.Crimson;
             m_redPass.Alpha = 0;
             m_redPass.SurfaceScale = new Vector2(1280, 1280);
-            m_whitePass = SpriteManager.GetSprite("images/whitesquare", new Vector2(), 2001f);
+            m_whitePass = SpriteManager.GetSprite("images/whitesquare", new Vector2(), DepthConsts.WHITEOVERLAY_DEPTH);
             m_whitePass.Alpha = 0;
             m_whitePass.SurfaceScale = new Vector2(1280, 1280);
             m_properties = new ObjectProperties(this, null);
@@ -315,21 +315,21 @@ namespace PlayerData
             m_oRepulse.ProjectileEnabled = false;
             m_iRepulseTimer = 0;
             m_oRepulse.Enabled = false;
-            m_repulseSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(724, 553, REPULSE_RADIUS, REPULSE_RADIUS), Position, 1.9f);
+            m_repulseSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(724, 553, 300, 300), Position, DepthConsts.REPULSE_DEPTH);
             m_lEnemiesRepulsed = new List<EnemyBase>(50);
-            m_hudHealthSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(225, 157, 99, 15), Position, TURN_SPEED);
+            m_hudHealthSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(225, 157, 99, 15), Position, DepthConsts.HUDHEALTH_DEPTH);
             m_hudHealthSpr.Origin = new Vector2(-m_hudHealthSpr.SurfaceScale.X / 2 , 0);
             m_hudHealthSprBg = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(220, 129, 108, 26), Position, 999.9f);
             m_hudItemCountSprBg = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(217, 231, 78, 46), Position, 1000.9f);
-            m_hudMoneyBagSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(174, 213, 35, 38), Position, 1001f);
+            m_hudMoneyBagSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(174, 213, 35, 38), Position, DepthConsts.HUD_ITEM_DEPTH);
             m_hudMoneyCountBg = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(216, 179, 118, 48), Position, 1000.9f);
-            m_hudRechargeSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192, 156, 16, 24 * 2), Position, TURN_SPEED);
+            m_hudRechargeSpr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192, 156, 16, 24 * 2), Position, DepthConsts.HUDHEALTH_DEPTH);
             m_hudRechargeSprBg = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(165, 150, 25, 59), Position, 999.9f);
             m_bHasPassed = false;
             m_EquipScreen = null;
             m_transitionHelper = new TransitionHelper();
-            m_DmgParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, POISON_ITER);
-            m_ImmunePotionParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, POISON_ITER);
+            m_DmgParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, 200);
+            m_ImmunePotionParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, 200);
             m_hearts = new List<RenderSprite>();
             for (int i = 0; i < 3; i++)
             {
@@ -348,8 +348,8 @@ namespace PlayerData
             m_sprCharacter.Rotation = old.Rotation;
             m_sprCharacterBlink.Position = old.Position;
             m_sprCharacterBlink.Rotation = old.Rotation;
-            m_DmgParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, POISON_ITER);
-            m_ImmunePotionParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, POISON_ITER);
+            m_DmgParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, 200);
+            m_ImmunePotionParticleSpawner = new CharacterParticleSpawner(m_sprCharacter, 200);
         }
 
         public bool Static
@@ -459,7 +459,7 @@ namespace PlayerData
                 // ms frame that works out to roughly one afterimage every 100 ms.
                 if (prevTime % HASTE_PARTICLE_TIME > m_iHaste % HASTE_PARTICLE_TIME)
                 {
-                    Renderer.ParticleManager.GetParticle().Initialize(m_sprCharacter.GetSpriteImage(), this.m_sprCharacter.Position, this.m_sprCharacter.Depth - .01f, HASTE_PARTICLE_TIME * 4, new Vector2(), true, Color.White, Color.White, m_sprCharacter.WidthScale, m_sprCharacter.WidthScale, false, new Vector2(), this.m_sprCharacter.Rotation, 0, m_sprCharacter.Origin);
+                    Renderer.ParticleManager.GetParticle().Initialize(m_sprCharacter.GetSpriteImage(), m_sprCharacter.Position, m_sprCharacter.Depth - .01f, HASTE_PARTICLE_TIME * 4, new Vector2(), true, Color.White, Color.White, m_sprCharacter.WidthScale, m_sprCharacter.WidthScale, false, new Vector2(), m_sprCharacter.Rotation, 0, m_sprCharacter.Origin);
                 }
             }
 
@@ -491,7 +491,7 @@ namespace PlayerData
             // bodies are at least 32 units apart, which is one PLAYER_WIDTH.
             if (m_collideGeom != null)
             {
-                if ((m_collideGeom.Position - Position).LengthSquared() >= 32 * 32)
+                if ((m_collideGeom.Position - Position).LengthSquared() >= PLAYER_WIDTH * PLAYER_WIDTH)
                 {
                     m_collideGeom = null;
                 }
@@ -526,15 +526,15 @@ namespace PlayerData
             // size on screen.
             Vector2 camPos = SceneRenderer.GetCameraPosition() + new Vector2(dispX, -dispY) / 2 +
                 new Vector2(-SceneRenderer.GetScreenDim().X * .1f / SceneRenderer.GetCameraZoom(), SceneRenderer.GetScreenDim().Y * .1f / SceneRenderer.GetCameraZoom());
-            int temp = 0;
+            int iconOffsetX = 0;
             // When the weapon label runs past two text lines, the icon is shifted 50 units further
             // left so the text still fits on screen.
             if (m_heldWeapons[m_iEquippedWeapon].TextCount() > 2)
             {
-                temp = -50;
+                iconOffsetX = -50;
             }
 
-            m_heldWeapons[m_iEquippedWeapon].Position = camPos + new Vector2(-85 + temp, 30);
+            m_heldWeapons[m_iEquippedWeapon].Position = camPos + new Vector2(-85 + iconOffsetX, 30);
             m_heldWeapons[m_iEquippedWeapon].Draw(gameTime, true);
 
             m_hudHealthSprBg.Position = camPos + new Vector2(-58, 73);
@@ -556,7 +556,7 @@ namespace PlayerData
             m_hudMoneyBagSpr.Draw(gameTime);
             m_hudMoneyCountBg.Position = m_hudMoneyBagSpr.Position + new Vector2(75, 0);
             m_hudMoneyCountBg.Draw(gameTime);
-            SceneRenderer.DrawString(fonts.InfoFont, m_strCoins, m_hudMoneyCountBg.Position - new Vector2(50, 20), Color.Black, 1500f);
+            SceneRenderer.DrawString(fonts.InfoFont, m_strCoins, m_hudMoneyCountBg.Position - new Vector2(50, 20), Color.Black, DepthConsts.HUD_ITEM_TEXT_DEPTH);
 
             for (int i = 0; i < m_hearts.Count; i++)
             {
@@ -606,30 +606,30 @@ namespace PlayerData
                 Color c = Color.Black;
                 c.A = (byte)((255 * m_redPass.Alpha / .7f));
 
-                SceneRenderer.DrawString(fonts.PlayerTextFont, m_deathLossText, Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, m_deathLossText) / 2, 50), c, BASE_HEALTH);
-                SceneRenderer.DrawString(fonts.PlayerTextFont, DEATH_TEXT, Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, DEATH_TEXT) / 2, 100), c, BASE_HEALTH);
+                SceneRenderer.DrawString(fonts.PlayerTextFont, m_deathLossText, Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, m_deathLossText) / 2, 50), c, DepthConsts.DEATH_TEXT_DEPTH);
+                SceneRenderer.DrawString(fonts.PlayerTextFont, DEATH_TEXT, Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, DEATH_TEXT) / 2, 100), c, DepthConsts.DEATH_TEXT_DEPTH);
                 if (m_iDeadTimer > DEATH_WAIT)
                 {
                     c = Color.Black;
-                    // The respawn text fades in over TURN_SPEED (1000) ms after DEATH_WAIT. Its
+                    // The respawn text fades in over 1000 ms after DEATH_WAIT. Its
                     // full block only shows while a heart remains.
-                    c.A = (byte)Math.Min(255, 255 * (m_iDeadTimer - DEATH_WAIT) / (float)TURN_SPEED);
+                    c.A = (byte)Math.Min(255, 255 * (m_iDeadTimer - DEATH_WAIT) / 1000f);
                     if (m_hearts.Count > 0)
                     {
                         SceneRenderer.DrawString(fonts.PlayerTextFont, RESPAWN_TEXT1,
                             Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, RESPAWN_TEXT1) / 2, -50),
-                            c, BASE_HEALTH);
+                            c, DepthConsts.DEATH_TEXT_DEPTH);
                         SceneRenderer.DrawString(fonts.PlayerTextFont, RESPAWN_TEXT2,
                             Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, RESPAWN_TEXT2) / 2, -100),
-                            c, BASE_HEALTH);
+                            c, DepthConsts.DEATH_TEXT_DEPTH);
                         SceneRenderer.DrawString(fonts.PlayerTextFont, respawn_text_timer,
                             Position - new Vector2(SceneRenderer.GetStringWidth(fonts.PlayerTextFont, respawn_text_timer) / 2, -150),
-                            c, BASE_HEALTH);
+                            c, DepthConsts.DEATH_TEXT_DEPTH);
                     }
                 }
                 // The white flash starts at 12000 ms, at the same time as the revive sound, and
                 // reaches full at 15000 ms, which is when DeathUpdate restores health.
-                m_whitePass.Alpha = ((float)m_iDeadTimer - 12000f) / 3000;
+                m_whitePass.Alpha = (m_iDeadTimer - 12000f) / 3000;
                 if (m_whitePass.Alpha < 0)
                     m_whitePass.Alpha = 0;
                 m_whitePass.Draw(gameTime);
@@ -764,7 +764,7 @@ namespace PlayerData
                         m_foundWeapons.Sort(new WeaponComparer());
                     }
                 }
-                this.m_bHasPassed = value;
+                m_bHasPassed = value;
             }
         }
 
@@ -815,15 +815,15 @@ namespace PlayerData
             if (HasPassed && m_EquipScreen == null)
             {
                 float speed = ControlManager.HoldingDown(m_iControlIndex) - ControlManager.HoldingUp(m_iControlIndex);
-                m_iLootOffset -= (int)(speed * gameTime.FractionOfSecond * Player.LOOTOFFSETSPEED * 1);
+                m_iLootOffset -= (int)(speed * gameTime.FractionOfSecond * LOOTOFFSETSPEED);
                 if (m_iLootOffset > 0)
                     m_iLootOffset = 0;
                 // The loot list can scroll up by the longer column's height (60 units per row)
-                // minus REPULSE_RADIUS. With 10 items the limit is -300. The Min keeps the limit
+                // minus 300. With 10 items the limit is -300. The Min keeps the limit
                 // at zero for short lists, so they do not scroll at all.
-                if (m_iLootOffset < -(Math.Max(m_foundArmor.Count, m_foundWeapons.Count) * 60) + REPULSE_RADIUS)
+                if (m_iLootOffset < -(Math.Max(m_foundArmor.Count, m_foundWeapons.Count) * 60) + 300)
                 {
-                    m_iLootOffset = Math.Min(-(Math.Max(m_foundArmor.Count, m_foundWeapons.Count) * 60) + REPULSE_RADIUS, 0);
+                    m_iLootOffset = Math.Min(-(Math.Max(m_foundArmor.Count, m_foundWeapons.Count) * 60) + 300, 0);
                 }
                 if (ControlManager.PressedActivate(m_iControlIndex))
                 {
@@ -1047,7 +1047,7 @@ namespace PlayerData
                 m_iRepulseTimer -= gameTime.ElapsedMilli;
                 // The ring effect restarts each time the remaining repulse time crosses a 500 ms
                 // boundary. In between, it widens and fades.
-                if (time / FOCUS_TURN_TIME != m_iRepulseTimer / FOCUS_TURN_TIME)
+                if (time / 500 != m_iRepulseTimer / 500)
                 {
                     m_repulseSpr.WidthScale = 30;
                     m_repulseSpr.Alpha = 1f;
@@ -1098,7 +1098,7 @@ namespace PlayerData
                 m_fHealth -= amount;
                 // This returns how much health was actually lost, not counting damage below zero.
                 // For example, at 30 health a hit of 50 returns 30.
-                return Math.Max((0), old) - Math.Max(0, m_fHealth);
+                return Math.Max(0, old) - Math.Max(0, m_fHealth);
             }
             return 0;
         }
@@ -1121,29 +1121,28 @@ namespace PlayerData
         private void ApplyFreeze(int timer)
         {
             // A negative timer, left over from overshooting zero, is replaced rather than added
-            // to, so the new freeze is not shortened. The total freeze is capped at DEATH_WAIT
-            // (5000 ms).
+            // to, so the new freeze is not shortened. The total freeze is capped at 5000 ms.
             if (m_iIceTimer < 0)
                 m_iIceTimer = timer;
             else
                 m_iIceTimer += timer;
-            m_iIceTimer = Math.Min(DEATH_WAIT, m_iIceTimer);
+            m_iIceTimer = Math.Min(5000, m_iIceTimer);
             if (m_iIceTimer > 0)
                 m_DmgParticleSpawner.SetIce(1);
         }
 
         private void HandlePoisoning(ObjectProperties properties)
         {
-            int poisonTime = DEATH_WAIT;
-            float totalDmg = GetDamage(properties, (AttackProperties.POISON));
+            int poisonTime = 5000;
+            float totalDmg = GetDamage(properties, AttackProperties.POISON);
             // A new poison only replaces the current one if its total damage is greater than what
             // the current poison has left to deal (seconds remaining times the per-second rate).
             // The new poison always lasts 5 s. For example, a total of 500 becomes 100 per second.
-            if (m_iPoisonTimer / (float)TURN_SPEED * m_fPoisonDamage < totalDmg)
+            if (m_iPoisonTimer / 1000f * m_fPoisonDamage < totalDmg)
             {
                 m_iPoisonTimer = poisonTime;
                 m_iPoisonIterTimer = 0;
-                m_fPoisonDamage = totalDmg / (poisonTime / TURN_SPEED);
+                m_fPoisonDamage = totalDmg / (poisonTime / 1000f);
                 m_DmgParticleSpawner.SetPoison(1);
             }
         }
@@ -1241,7 +1240,7 @@ namespace PlayerData
         {
             get
             {
-                return this.m_sprCharacter.Position;
+                return m_sprCharacter.Position;
             }
             set
             {
@@ -1274,7 +1273,7 @@ namespace PlayerData
 
                 dir = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
                 dir *= SceneRenderer.GetRand(100, 200);
-                ParticleManager.GetParticle().Initialize(m_bloodImage, m_sprCharacter.Position, 101f, (int)SceneRenderer.GetRand(700, 1300),
+                ParticleManager.GetParticle().Initialize(m_bloodImage, m_sprCharacter.Position, DepthConsts.BLOOD_DEPTH, (int)SceneRenderer.GetRand(700, 1300),
                     dir, true, Color.White, Color.White, 10, 200, false, new Vector2(), SceneRenderer.GetRand(0, (float)Math.PI * 2), 0, new Vector2());
             }
             SoundManager.AddSoundToPlay(m_hurtSound, 1.0f, 0.0f, 0);
@@ -1300,18 +1299,18 @@ namespace PlayerData
         {
             if (IsAlive() && !HasPassed)
             {
-                ApplyBasicDamage(GetDamage(properties, (AttackProperties.PHYSICAL)));
-                ApplyBasicDamage(GetDamage(properties, (AttackProperties.FIRE)) * 1.3f);
+                ApplyBasicDamage(GetDamage(properties, AttackProperties.PHYSICAL));
+                ApplyBasicDamage(GetDamage(properties, AttackProperties.FIRE) * 1.3f);
                 // The health actually removed by ice is turned into freeze time. For example, 40
                 // health removed gives 40 * 500 / 10 = 2000 ms, and ApplyFreeze then caps the
-                // total at DEATH_WAIT.
-                float vampire = ApplyBasicDamage(GetDamage(properties, (AttackProperties.ICE)));
-                ApplyFreeze((int)(vampire * 500 / 10));
+                // total at 5000 ms.
+                float healthRemoved = ApplyBasicDamage(GetDamage(properties, AttackProperties.ICE));
+                ApplyFreeze((int)(healthRemoved * 500 / 10));
                 // Enemy healing uses only the health the vampire hit actually removed, which is at
                 // most the player's remaining health. The enemy heals a tenth of that, so 100
                 // removed heals it by 10.
-                vampire = ApplyBasicDamage(GetDamage(properties, (AttackProperties.VAMPIRE)));
-                properties.GetEnemyOwner().Heal(vampire / 10);
+                healthRemoved = ApplyBasicDamage(GetDamage(properties, AttackProperties.VAMPIRE));
+                properties.GetEnemyOwner().Heal(healthRemoved / 10);
                 HandlePoisoning(properties);
                 Bleed(properties.GetEnemyOwner().Position);
                 UpdateHealthBar();
@@ -1494,7 +1493,6 @@ namespace PlayerData
             }
             else
             {
-                ret = "";
                 m_foundArmor.Clear();
                 m_foundWeapons.Clear();
                 goldLost = m_iCoinsFoundImmediate;
@@ -1736,7 +1734,7 @@ namespace PlayerData
         {
             int numProj = 20;
             float speed = 300;
-            float dur = TURN_SPEED;
+            float dur = 1000;
 
             // This fires 20 projectiles evenly spaced around a full circle (2π/20 apart) that use
             // the equipped weapon's properties. Each one ignores the player's own body.
@@ -1754,8 +1752,7 @@ namespace PlayerData
         /// </summary>
         public PointProjectile GetProjectile(SpriteImage img)
         {
-            int i;
-            for (i = 0; i < m_projectiles.Count; i++)
+            for (int i = 0; i < m_projectiles.Count; i++)
             {
                 if (m_projectiles[i].Destroyed)
                 {
