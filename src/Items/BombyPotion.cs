@@ -8,7 +8,7 @@ namespace Items
     {
         Microsoft.Xna.Framework.Audio.SoundEffect m_sound;
         public BombyPotion() : 
-            base(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(994, 253, 30, 32), new Vector2(0f, 0f), 1001f))
+            base(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(994, 253, 30, 32), new Vector2(0f, 0f), DepthConsts.HUD_ITEM_DEPTH))
         {
             m_sound = SoundManager.GetSoundEffect("sounds/explode");
         }

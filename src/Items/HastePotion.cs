@@ -13,7 +13,7 @@ namespace Items
         SoundEffect m_sound;
         public HastePotion()
             : base(SpriteManager.GetSprite("images/fullspritesheet",
-            new Rectangle(990,176,34,21),new Vector2(),1001))
+            new Rectangle(990,176,34,21),new Vector2(),DepthConsts.HUD_ITEM_DEPTH))
         {
             m_sound = SoundManager.GetSoundEffect("sounds/haste");
         }

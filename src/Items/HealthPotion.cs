@@ -13,7 +13,7 @@ namespace Items
 
         public HealthPotion()
             : base(SpriteManager.GetSprite("images/fullspritesheet", 
-                new Rectangle(996, 0, 28, 65), new Vector2(), 1001f))
+                new Rectangle(996, 0, 28, 65), new Vector2(), DepthConsts.HUD_ITEM_DEPTH))
         {
             m_spr.SurfaceScale *= 0.5f;
 

@@ -70,7 +70,7 @@ namespace Items
         private Microsoft.Xna.Framework.Audio.SoundEffect m_sound;
 
         public ElementalPotion()
-            : base(Renderer.SpriteManager.GetSprite("images/fullspritesheet", new Microsoft.Xna.Framework.Rectangle(994, 141, 30, 30), new Microsoft.Xna.Framework.Vector2(0, 0), 1001f))
+            : base(Renderer.SpriteManager.GetSprite("images/fullspritesheet", new Microsoft.Xna.Framework.Rectangle(994, 141, 30, 30), new Microsoft.Xna.Framework.Vector2(0, 0), DepthConsts.HUD_ITEM_DEPTH))
         {
             m_sound = SoundManager.GetSoundEffect("sounds/potion");
         }

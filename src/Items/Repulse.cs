@@ -7,7 +7,7 @@ namespace Items
     class Repulse : ItemBase
     {
         Microsoft.Xna.Framework.Audio.SoundEffect m_sound;
-        public Repulse() : base(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(990, 205, 34, 38), new Vector2(0f, 0f), 1001f))
+        public Repulse() : base(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(990, 205, 34, 38), new Vector2(0f, 0f), DepthConsts.HUD_ITEM_DEPTH))
         {
             m_sound = SoundManager.GetSoundEffect("sounds/repulse");
         }

@@ -100,7 +100,7 @@ namespace Weapons
         {
             // Clamping a negative timer to zero caps the result at 1. coolWait 500 with 125 left
             // gives 0.75. coolWait must be nonzero.
-            return 1.0f - (float)Math.Max(0,m_iCoolTimer) / (float)m_iCoolWait;
+            return 1.0f - (float)Math.Max(0,m_iCoolTimer) / m_iCoolWait;
         }
     }
 }

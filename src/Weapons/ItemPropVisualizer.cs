@@ -18,8 +18,8 @@ namespace Weapons
 
         public ItemPropVisualizer(PlayerData.ObjectProperties p)
         {
-            int imgWidth = 402, imgHeight = 126;
-            float fontSize = 60;
+            int imgX = 402, imgY = 126;
+            float barSize = 60;
             int spacing = 4;
 
             // Each element counts attack plus defence, so a slice shows its combined weight, not
@@ -52,9 +52,9 @@ namespace Weapons
             // Physical is always added, even at zero, so m_sprites[0] exists for Draw's text
             // anchor. Its source starts at y = 126 + 60 * (1 - share), taking the bottom of the
             // column. The extra pixel of height is taken back from yOffset below.
-            m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgWidth, (int)(imgHeight + fontSize * (1 - physical / total)),
-                (int)fontSize, (int)(fontSize * (physical / total)) + 1), Vector2.Zero, 100.95f));
-            m_sprites.Last().Origin = new Vector2(0, -fontSize * (1 - physical / total) / 2);
+            m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgX, (int)(imgY + barSize * (1 - physical / total)),
+                (int)barSize, (int)(barSize * (physical / total)) + 1), Vector2.Zero, 100.95f));
+            m_sprites.Last().Origin = new Vector2(0, -barSize * (1 - physical / total) / 2);
 
             yOffset += (int)m_sprites.Last().SurfaceScale.Y - 1;
             m_text.Add(((int)physical).ToString());
@@ -66,9 +66,9 @@ namespace Weapons
             // shifted by yOffset so it stacks on the ones before it.
             if (fire > 0)
             {
-                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgWidth + 2 * ((int)fontSize + spacing), (int)(imgHeight - yOffset + fontSize * (1 - fire / total)),
-                (int)fontSize, (int)(fontSize * (fire / total))), Vector2.Zero, 100.96f));
-                m_sprites.Last().Origin = new Vector2(0, -fontSize * (1 - fire / total) / 2 + yOffset);
+                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgX + 2 * ((int)barSize + spacing), (int)(imgY - yOffset + barSize * (1 - fire / total)),
+                (int)barSize, (int)(barSize * (fire / total))), Vector2.Zero, 100.96f));
+                m_sprites.Last().Origin = new Vector2(0, -barSize * (1 - fire / total) / 2 + yOffset);
                 yOffset += (int)m_sprites.Last().SurfaceScale.Y;
                 m_text.Add(((int)fire).ToString());
                 m_color.Add(Color.Red);
@@ -76,9 +76,9 @@ namespace Weapons
 
             if (ice > 0)
             {
-                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgWidth + ((int)fontSize + spacing), (int)(imgHeight - yOffset + fontSize * (1 - ice / total)),
-                (int)fontSize, (int)(fontSize * (ice / total))), Vector2.Zero, 100.97f));
-                m_sprites.Last().Origin = new Vector2(0, -fontSize * (1 - ice / total) / 2 + yOffset);
+                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgX + ((int)barSize + spacing), (int)(imgY - yOffset + barSize * (1 - ice / total)),
+                (int)barSize, (int)(barSize * (ice / total))), Vector2.Zero, 100.97f));
+                m_sprites.Last().Origin = new Vector2(0, -barSize * (1 - ice / total) / 2 + yOffset);
                 yOffset += (int)m_sprites.Last().SurfaceScale.Y;
                 m_text.Add(((int)ice).ToString());
                 m_color.Add(Color.Cyan);
@@ -86,9 +86,9 @@ namespace Weapons
 
             if (poison > 0)
             {
-                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgWidth + 3 * ((int)fontSize + spacing), (int)(imgHeight - yOffset + fontSize * (1 - poison / total)),
-                (int)fontSize, (int)(fontSize * (poison / total))), Vector2.Zero, 100.98f));
-                m_sprites.Last().Origin = new Vector2(0, -fontSize * (1 - poison / total) / 2 + yOffset);
+                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgX + 3 * ((int)barSize + spacing), (int)(imgY - yOffset + barSize * (1 - poison / total)),
+                (int)barSize, (int)(barSize * (poison / total))), Vector2.Zero, 100.98f));
+                m_sprites.Last().Origin = new Vector2(0, -barSize * (1 - poison / total) / 2 + yOffset);
                 yOffset += (int)m_sprites.Last().SurfaceScale.Y;
                 m_text.Add(((int)poison).ToString());
                 m_color.Add(Color.LimeGreen);
@@ -96,9 +96,9 @@ namespace Weapons
 
             if (vamp > 0)
             {
-                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgWidth + 4 * ((int)fontSize + spacing), (int)(imgHeight - yOffset + fontSize * (1 - vamp / total)),
-                (int)fontSize, (int)(fontSize * (vamp / total))), Vector2.Zero, 100.99f));
-                m_sprites.Last().Origin = new Vector2(0, -fontSize * (1 - vamp / total) / 2 + yOffset);
+                m_sprites.Add(SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(imgX + 4 * ((int)barSize + spacing), (int)(imgY - yOffset + barSize * (1 - vamp / total)),
+                (int)barSize, (int)(barSize * (vamp / total))), Vector2.Zero, 100.99f));
+                m_sprites.Last().Origin = new Vector2(0, -barSize * (1 - vamp / total) / 2 + yOffset);
                 yOffset += (int)m_sprites.Last().SurfaceScale.Y;
                 m_text.Add(((int)vamp).ToString());
                 m_color.Add(Color.Purple);

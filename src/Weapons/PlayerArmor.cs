@@ -114,7 +114,7 @@ namespace Weapons
                 // values must stay the magic entries.
                 int magicType = (int)SceneRenderer.GetRand(1, 5);
 
-                for (int i = 1; i < 5; i++)
+                for (int i = 1; i < (int)PlayerData.AttackProperties.MAX_PROPERTY; i++)
                 {
                     if (i != magicType)
                     {
@@ -148,9 +148,7 @@ namespace Weapons
             int low = startLow + (int)(factor * (endLow - startLow));
             int high = startHigh + (int)(factor * (endHigh - startHigh));
 
-            int returnVal = (int)((1 - (float)type / maxType) * low + ((float)type / maxType) * high);
-
-            return returnVal;
+            return (int)((1 - (float)type / maxType) * low + ((float)type / maxType) * high);
         }
 
         public RenderSprite GetSprite()

@@ -74,10 +74,10 @@ namespace Weapons
             // file name.
             if (!playerName.Equals(""))
             {
-                using (StorageContainer MegaContainer = device.OpenContainer("MegaMonsterManiaStorage"))
+                using (StorageContainer container = device.OpenContainer(Constants.CONTAINER_NAME))
                 {
                     // One file per player name, so players with the same name share one save.
-                    string filename = Path.Combine(MegaContainer.Path, "EquipmentDefinition" + playerName + ".sav");
+                    string filename = Path.Combine(container.Path, Constants.SAVE_DEFINE_NAME + playerName + ".sav");
 
                     // Open the file, creating it if necessary; it is closed when the block ends
 
@@ -98,7 +98,7 @@ namespace Weapons
             string playerName = Game1.GetPlayerName(index);
             if (!playerName.Equals(""))
             {
-                string filename = Path.Combine(container.Path, "EquipmentDefinition" + playerName + ".sav");
+                string filename = Path.Combine(container.Path, Constants.SAVE_DEFINE_NAME + playerName + ".sav");
 
                 // Check to see whether the save exists
 
@@ -134,8 +134,8 @@ namespace Weapons
             for (int i = 0; i < m_lWeaponTypes.Count; i++)
             {
                 ObjectProperties prop = new ObjectProperties(owner, null);
-                // Always reads five values, so each saved array must have at least five entries.
-                for (int j = 0; j < 5; j++)
+                // Reads one value per attack property, so each saved array needs at least five entries.
+                for (int j = 0; j < (int)AttackProperties.MAX_PROPERTY; j++)
                 {
                     // Weapons restore attack values only, with defence set to zero; armour below
                     // does the reverse.
@@ -154,7 +154,7 @@ namespace Weapons
             for (int i = 0; i < m_lArmorTypes.Count; i++)
             {
                 ObjectProperties prop = new ObjectProperties(owner, null);
-                for (int j = 0; j < 5; j++)
+                for (int j = 0; j < (int)AttackProperties.MAX_PROPERTY; j++)
                 {
                     prop.SetProperty((AttackProperties)j, 0, m_lArmorProperties[i][j]);
                 }

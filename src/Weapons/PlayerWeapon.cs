@@ -67,8 +67,8 @@ namespace Weapons
             }
             // The coin table is keyed by the base sub type, so the upgrade offset is removed
             // before the lookup.
-            int subTypeTmp = subType - toAdd;
-            switch (subTypeTmp)
+            int baseSubType = subType - toAdd;
+            switch (baseSubType)
             {
                 case 0:
                     coins = 17;
@@ -119,7 +119,7 @@ namespace Weapons
 
             // Upgraded swords get their value raised the same way GetPhysicalDamage raises
             // upgraded damage. For example, base 17 becomes (int)((25 + 17) / 0.9) = 46.
-            if (subType > subTypeTmp)
+            if (subType > baseSubType)
                 coins = (int)((25 + coins) / 0.9f);
 
             ObjectProperties props = new ObjectProperties(null, null);
@@ -320,7 +320,7 @@ namespace Weapons
             if (prob <= imbuedProbability)
             {
                 int propToImbue = (int)SceneRenderer.GetRand(1, 5);
-                for (int j = 1; j < 5; j++)
+                for (int j = 1; j < (int)AttackProperties.MAX_PROPERTY; j++)
                 {
                     if (propToImbue != j)
                     {
@@ -401,13 +401,13 @@ namespace Weapons
         }
         public void Initialize(WeaponTypes type, int subType, ObjectProperties properties, bool fromStorage, bool starterWeap)
         {
-            this.m_WeaponType = type;
-            this.m_iSubType = subType;
-            this.m_properties = properties;
+            m_WeaponType = type;
+            m_iSubType = subType;
+            m_properties = properties;
             m_sprite = GetWeaponSprite(m_WeaponType, m_iSubType);
             // Shrinks the stored sprite so its height is at most 60 and never enlarges it. A
             // 128-tall sprite is scaled by 60 / 128, about 0.47.
-            float scaleFactor = (float)Math.Min(1f, 60f / m_sprite.SurfaceScale.Y);
+            float scaleFactor = Math.Min(1f, 60f / m_sprite.SurfaceScale.Y);
             m_sprite.SurfaceScale *= scaleFactor;
             m_vis = new ItemPropVisualizer(properties);
             m_bFromStorage = fromStorage;
@@ -439,7 +439,7 @@ namespace Weapons
         public int CoinValue()
         {
             int toRet = 0;
-            if (this.m_WeaponType == WeaponTypes.WEAP_SWORD)
+            if (m_WeaponType == WeaponTypes.WEAP_SWORD)
                 toRet += 20;
             else
                 toRet += 10;
@@ -631,7 +631,7 @@ namespace Weapons
             }
             // This fallback is reached only for weapon types other than sword and bow. It reuses
             // the sheet page of the inventory sprite with default sword stats.
-            sprite = SpriteManager.GetSprite(m_sprite.GetSpriteImage().GetSpritePage().Name, new Vector2(), 101f); 
+            sprite = SpriteManager.GetSprite(m_sprite.GetSpriteImage().GetSpritePage().Name, new Vector2(), DepthConsts.WEAPON_DEPTH); 
             return new Sword(m_properties, sprite, 120, 1.2f, 200, 300);
         }
         public void Update(TimeTracker gameTime, bool spawnParticles)
@@ -666,37 +666,37 @@ namespace Weapons
                 case WeaponTypes.WEAP_SWORD:
                     switch (subType)
                     {
-                        case 0: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, 0, 27, 72), new Vector2(), 101f);
-                        case 1: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(31, 0, 33, 128), new Vector2(), 101f);
-                        case 2: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(68, 0, 16, 38), new Vector2(), 101f);
-                        case 3: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(87, 0, 28, 120), new Vector2(), 101f);
-                        case 4: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(115, 0, 42, 65), new Vector2(), 101f);
-                        case 5: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(162, 0, 25, 85), new Vector2(), 101f);
-                        case 6: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192, 0, 19, 123), new Vector2(), 101f);
-                        case 7: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(215, 0, 23, 88), new Vector2(), 101f);
-                        case 8: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(241, 0, 15, 81), new Vector2(), 101f);
-                        case 9: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(259, 0, 25, 84), new Vector2(), 101f);
-                        case 10: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(287, 0, 26, 116), new Vector2(), 101f);
-                        case 11: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(317, 0, 19, 69), new Vector2(), 101f);
-                        case 12: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(340, 0, 21, 48), new Vector2(), 101f);
-                        case 13: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(366, 0, 25, 90), new Vector2(), 101f);
-                        case 14: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(394, 3, 20, 65), new Vector2(), 101f);
+                        case 0: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, 0, 27, 72), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 1: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(31, 0, 33, 128), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 2: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(68, 0, 16, 38), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 3: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(87, 0, 28, 120), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 4: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(115, 0, 42, 65), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 5: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(162, 0, 25, 85), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 6: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192, 0, 19, 123), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 7: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(215, 0, 23, 88), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 8: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(241, 0, 15, 81), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 9: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(259, 0, 25, 84), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 10: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(287, 0, 26, 116), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 11: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(317, 0, 19, 69), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 12: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(340, 0, 21, 48), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 13: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(366, 0, 25, 90), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 14: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(394, 3, 20, 65), new Vector2(), DepthConsts.WEAPON_DEPTH);
                             // 15-29
-                        case 15: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, (int)bonusPos.Y, 27, 72), new Vector2(), 101f);
-                        case 16: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(31 + (int)bonusPos.X, (int)bonusPos.Y, 33, 128), new Vector2(), 101f);
-                        case 17: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(68 + (int)bonusPos.X, (int)bonusPos.Y, 16, 38), new Vector2(), 101f);
-                        case 18: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(87 + (int)bonusPos.X, (int)bonusPos.Y, 28, 120), new Vector2(), 101f);
-                        case 19: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(115 + (int)bonusPos.X, (int)bonusPos.Y, 42, 65), new Vector2(), 101f);
-                        case 20: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(162 + (int)bonusPos.X, (int)bonusPos.Y, 25, 85), new Vector2(), 101f);
-                        case 21: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192 + (int)bonusPos.X, (int)bonusPos.Y, 19, 123), new Vector2(), 101f);
-                        case 22: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(215 + (int)bonusPos.X, (int)bonusPos.Y, 23, 88), new Vector2(), 101f);
-                        case 23: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(241 + (int)bonusPos.X, (int)bonusPos.Y, 15, 81), new Vector2(), 101f);
-                        case 24: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(259 + (int)bonusPos.X, (int)bonusPos.Y, 25, 84), new Vector2(), 101f);
-                        case 25: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(287 + (int)bonusPos.X, (int)bonusPos.Y, 26, 116), new Vector2(), 101f);
-                        case 26: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(317 + (int)bonusPos.X, (int)bonusPos.Y, 19, 69), new Vector2(), 101f);
-                        case 27: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(340 + (int)bonusPos.X, (int)bonusPos.Y, 21, 48), new Vector2(), 101f);
-                        case 28: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(366 + (int)bonusPos.X, (int)bonusPos.Y, 25, 90), new Vector2(), 101f);
-                        case 29: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(394 + (int)bonusPos.X, 3 + (int)bonusPos.Y, 20, 65), new Vector2(), 101f);
+                        case 15: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, (int)bonusPos.Y, 27, 72), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 16: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(31 + (int)bonusPos.X, (int)bonusPos.Y, 33, 128), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 17: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(68 + (int)bonusPos.X, (int)bonusPos.Y, 16, 38), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 18: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(87 + (int)bonusPos.X, (int)bonusPos.Y, 28, 120), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 19: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(115 + (int)bonusPos.X, (int)bonusPos.Y, 42, 65), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 20: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(162 + (int)bonusPos.X, (int)bonusPos.Y, 25, 85), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 21: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(192 + (int)bonusPos.X, (int)bonusPos.Y, 19, 123), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 22: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(215 + (int)bonusPos.X, (int)bonusPos.Y, 23, 88), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 23: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(241 + (int)bonusPos.X, (int)bonusPos.Y, 15, 81), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 24: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(259 + (int)bonusPos.X, (int)bonusPos.Y, 25, 84), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 25: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(287 + (int)bonusPos.X, (int)bonusPos.Y, 26, 116), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 26: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(317 + (int)bonusPos.X, (int)bonusPos.Y, 19, 69), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 27: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(340 + (int)bonusPos.X, (int)bonusPos.Y, 21, 48), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 28: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(366 + (int)bonusPos.X, (int)bonusPos.Y, 25, 90), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 29: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(394 + (int)bonusPos.X, 3 + (int)bonusPos.Y, 20, 65), new Vector2(), DepthConsts.WEAPON_DEPTH);
                     }
                     break;
                 case WeaponTypes.WEAP_BOW:
@@ -704,29 +704,29 @@ namespace Weapons
                     int initCoords = 140;
                     switch (subType)
                     {
-                        case 0: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords, 58, 19), new Vector2(), 101f);
-                        case 1: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 22, 48, 18), new Vector2(), 101f);
-                        case 2: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 41, 70, 15), new Vector2(), 101f);
-                        case 3: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 56, 90, 19), new Vector2(), 101f);
-                        case 4: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 76, 132, 18), new Vector2(), 101f);
-                        case 5: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 101, 78, 19), new Vector2(), 101f);
-                        case 6: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 122, 34, 37), new Vector2(), 101f);
-                        case 7: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 162, 48, 34), new Vector2(), 101f);
+                        case 0: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords, 58, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 1: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 22, 48, 18), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 2: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 41, 70, 15), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 3: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 56, 90, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 4: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 76, 132, 18), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 5: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 101, 78, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 6: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 122, 34, 37), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 7: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(0, initCoords + 162, 48, 34), new Vector2(), DepthConsts.WEAPON_DEPTH);
                             // 8-15
-                        case 8: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + (int)bonusPos.Y, 58, 19), new Vector2(), 101f);
-                        case 9: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 22 + (int)bonusPos.Y, 48, 18), new Vector2(), 101f);
-                        case 10: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 41 + (int)bonusPos.Y, 70, 15), new Vector2(), 101f);
-                        case 11: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 56 + (int)bonusPos.Y, 90, 19), new Vector2(), 101f);
-                        case 12: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 76 + (int)bonusPos.Y, 132, 18), new Vector2(), 101f);
-                        case 13: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 101 + (int)bonusPos.Y, 78, 19), new Vector2(), 101f);
-                        case 14: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 122 + (int)bonusPos.Y, 34, 37), new Vector2(), 101f);
-                        case 15: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 162 + (int)bonusPos.Y, 48, 34), new Vector2(), 101f);
+                        case 8: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + (int)bonusPos.Y, 58, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 9: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 22 + (int)bonusPos.Y, 48, 18), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 10: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 41 + (int)bonusPos.Y, 70, 15), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 11: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 56 + (int)bonusPos.Y, 90, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 12: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 76 + (int)bonusPos.Y, 132, 18), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 13: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 101 + (int)bonusPos.Y, 78, 19), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 14: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 122 + (int)bonusPos.Y, 34, 37), new Vector2(), DepthConsts.WEAPON_DEPTH);
+                        case 15: return SpriteManager.GetSprite("images/fullspritesheet", new Rectangle((int)bonusPos.X, initCoords + 162 + (int)bonusPos.Y, 48, 34), new Vector2(), DepthConsts.WEAPON_DEPTH);
                         // Bow sub types outside 0 to 15 fall back to a separate image. Unknown
                         // sword sub types fall through to the image returned after this switch.
-                        default: return SpriteManager.GetSprite("images/units/quickBow", new Vector2(), 101f);
+                        default: return SpriteManager.GetSprite("images/units/quickBow", new Vector2(), DepthConsts.WEAPON_DEPTH);
                     }
             }
-            return SpriteManager.GetSprite("images/units/quickSword", new Vector2(), 101f);
+            return SpriteManager.GetSprite("images/units/quickSword", new Vector2(), DepthConsts.WEAPON_DEPTH);
         }
         /// <summary>
         /// Setting the position moves the sprite and the property text together, so the two stay

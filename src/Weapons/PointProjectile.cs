@@ -11,7 +11,7 @@ namespace Weapons
     /// </summary>
     public class PointProjectile
     {
-        private const float FADEOUT_SPEED = .2f;
+        private const float FADEOUT_TIME = .2f;
         RenderSprite m_spr;
         Vector2 m_vVelocity;
         ObjectProperties m_properties;
@@ -34,7 +34,7 @@ namespace Weapons
         {
             m_spr.Initialize(img, m_spr.Position, m_spr.Depth);
         }
-        public void Initialize(Vector2 speed, ObjectProperties properties, float range, bool damagesPlayer,
+        public void Initialize(Vector2 velocity, ObjectProperties properties, float range, bool damagesPlayer,
             bool damagesEnemy, bool collidesPlayer, bool collidesEnemy, Vector2 startLoc)
         {
             m_spr.Position = startLoc;
@@ -44,8 +44,8 @@ namespace Weapons
             m_ignoreGeom.Clear();
             // Rotation is the velocity angle minus a quarter turn; keep this offset matched to how
             // the image is drawn.
-            m_spr.Rotation = MathTools.VectorTools.GetAngleFromVector(speed) - (float)System.Math.PI / 2;
-            m_vVelocity = speed;
+            m_spr.Rotation = MathTools.VectorTools.GetAngleFromVector(velocity) - (float)System.Math.PI / 2;
+            m_vVelocity = velocity;
             m_fSpeed = m_vVelocity.Length();
 
             m_properties = properties;
@@ -115,7 +115,7 @@ namespace Weapons
                 {
                     // Past its range the projectile no longer collides and fades from alpha 1 to 0
                     // over 0.2 s, a step's share of the frame at a time.
-                    m_spr.Alpha -= gameTime.FractionOfSecond / steps / FADEOUT_SPEED;
+                    m_spr.Alpha -= gameTime.FractionOfSecond / steps / FADEOUT_TIME;
                     if (m_spr.Alpha <= 0)
                     {
                         m_spr.Alpha = 0;

@@ -41,7 +41,7 @@ namespace Weapons
 
         private ElementalParticleSpawner m_particleSpawner;
 
-        public Sword(ObjectProperties m_properties, RenderSprite spr, int length, float range, int attackTime, int rechargeTime) : base(m_properties)
+        public Sword(ObjectProperties properties, RenderSprite spr, int length, float range, int attackTime, int rechargeTime) : base(properties)
         {
             m_iLength = length;
             m_lTrails = new List<RenderSprite>(4);
@@ -51,24 +51,24 @@ namespace Weapons
             int propValue = 0;
             // Later checks use strict greater-than, so on a tie the element checked first keeps
             // the trail colour; with no element above zero the trail stays white.
-            if (m_properties.GetAttackProperty(AttackProperties.ICE) > propValue)
+            if (properties.GetAttackProperty(AttackProperties.ICE) > propValue)
             {
-                propValue = (int)m_properties.GetAttackProperty(AttackProperties.ICE);
+                propValue = (int)properties.GetAttackProperty(AttackProperties.ICE);
                 dmgColor = Color.Cyan;
             }
-            if (m_properties.GetAttackProperty(AttackProperties.POISON) > propValue)
+            if (properties.GetAttackProperty(AttackProperties.POISON) > propValue)
             {
-                propValue = (int)m_properties.GetAttackProperty(AttackProperties.POISON);
+                propValue = (int)properties.GetAttackProperty(AttackProperties.POISON);
                 dmgColor = Color.Lime;
             }
-            if (m_properties.GetAttackProperty(AttackProperties.FIRE) > propValue)
+            if (properties.GetAttackProperty(AttackProperties.FIRE) > propValue)
             {
-                propValue = (int)m_properties.GetAttackProperty(AttackProperties.FIRE);
+                propValue = (int)properties.GetAttackProperty(AttackProperties.FIRE);
                 dmgColor = Color.Red;
             }
-            if (m_properties.GetAttackProperty(AttackProperties.VAMPIRE) > propValue)
+            if (properties.GetAttackProperty(AttackProperties.VAMPIRE) > propValue)
             {
-                propValue = (int)m_properties.GetAttackProperty(AttackProperties.VAMPIRE);
+                propValue = (int)properties.GetAttackProperty(AttackProperties.VAMPIRE);
                 dmgColor = Color.Plum;
             }
             
@@ -104,7 +104,7 @@ namespace Weapons
             m_obj.SetCollisionHandler(CollisionHandler);
             m_obj.ProjectileEnabled = false;
             m_spr.Position = m_obj.Position;
-            m_particleSpawner = new ElementalParticleSpawner(m_properties, 50, m_spr, -1, Vector2.Zero);
+            m_particleSpawner = new ElementalParticleSpawner(properties, 50, m_spr, -1, Vector2.Zero);
 
             m_iCoolWait = rechargeTime;
             m_iFireWait = attackTime;
@@ -147,7 +147,7 @@ namespace Weapons
                     // Trail i fades in later in the swing, so the copies lag behind the blade.
                     // With i = 3, alpha is 1 - 4t/wait, where t is the time left; it reaches full
                     // strength only at the end.
-                    m_lTrails[i].Alpha = (float)Math.Min(1.0f, Math.Max(0.0f, 1.0f - ((float)(4 * m_iFireTimer) / (float)m_iFireWait / (4 - i))));
+                    m_lTrails[i].Alpha = Math.Min(1.0f, Math.Max(0.0f, 1.0f - ((float)(4 * m_iFireTimer) / m_iFireWait / (4 - i))));
                     m_lTrails[i].Draw(gameTime);
                 }
             }
@@ -176,10 +176,10 @@ namespace Weapons
             // The blade sweeps from +range/2 to -range/2 around the facing as the fire timer
             // counts down to zero.
             m_spr.Rotation = rotation + m_fRangeAngle/2.0f - m_fRangeAngle * m_iFireTimer / m_iFireWait;
-            foreach(RenderSprite i in m_lTrails)
+            foreach(RenderSprite trail in m_lTrails)
             {
-                i.Rotation = m_spr.Rotation;
-                i.Position = m_spr.Position;
+                trail.Rotation = m_spr.Rotation;
+                trail.Position = m_spr.Position;
             }
         }
 
@@ -208,7 +208,7 @@ namespace Weapons
         {
             // Goes from 0 right after firing to 1 when ready. Negative timers are clamped so the
             // value never exceeds 1.
-            return 1.0f - (float)Math.Max(0, m_iCoolTimer) / (float)m_iCoolWait;
+            return 1.0f - (float)Math.Max(0, m_iCoolTimer) / m_iCoolWait;
         }
     }
 }
