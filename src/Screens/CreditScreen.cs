@@ -15,8 +15,8 @@ namespace Screens
     public class CreditScreen : Screen
     {
         RenderSprite m_bg;
-        List<string> text;
-        List<string> text2;
+        List<string> m_lMainCredits;
+        List<string> m_lOtherCredits;
 
         private bool leaveScreen;
 
@@ -40,22 +40,22 @@ namespace Screens
 
             textAlpha = 0f;
 
-            text = new List<string>();
-            text2 = new List<string>();
+            m_lMainCredits = new List<string>();
+            m_lOtherCredits = new List<string>();
 
-            text.Add("Design and Development");
-            text.Add("Alex Morgan");
-            text.Add("www.alexmorgan.example");
-            text.Add("");
+            m_lMainCredits.Add("Design and Development");
+            m_lMainCredits.Add("Alex Morgan");
+            m_lMainCredits.Add("www.alexmorgan.example");
+            m_lMainCredits.Add("");
 
-            text2.Add("Music");
-            text2.Add("Jordan Blake");
-            text2.Add("www.jordanblake.example");
-            text2.Add("");
+            m_lOtherCredits.Add("Music");
+            m_lOtherCredits.Add("Jordan Blake");
+            m_lOtherCredits.Add("www.jordanblake.example");
+            m_lOtherCredits.Add("");
 
-            text2.Add("XNA Button Pack");
-            text2.Add("Casey Reed");
-            text2.Add("www.caseyreed.example");
+            m_lOtherCredits.Add("XNA Button Pack");
+            m_lOtherCredits.Add("Casey Reed");
+            m_lOtherCredits.Add("www.caseyreed.example");
         }
 
         public override void Update(TimeTracker gameTime)
@@ -88,20 +88,20 @@ namespace Screens
             SceneRenderer.DrawRenderSprite(m_bg);
             // One loop walks both lists; indices past the first list's end are mapped into the
             // second.
-            for (int i = 0; i < text.Count + text2.Count; i++)
+            for (int i = 0; i < m_lMainCredits.Count + m_lOtherCredits.Count; i++)
             {
-                if (i < text.Count)
+                if (i < m_lMainCredits.Count)
                 {
-                    float stringWidth = SceneRenderer.GetStringWidth(fonts.Font1, text[i]);
-                    SceneRenderer.DrawString(fonts.Font1, text[i], SceneRenderer.GetScreenDim() / 2 - new Vector2(stringWidth / 2, 250 - i * 45), c, 2001);
+                    float stringWidth = SceneRenderer.GetStringWidth(fonts.Font1, m_lMainCredits[i]);
+                    SceneRenderer.DrawString(fonts.Font1, m_lMainCredits[i], SceneRenderer.GetScreenDim() / 2 - new Vector2(stringWidth / 2, 250 - i * 45), c, 2001);
                 }
                 else
                 {
-                    float stringWidth2 = SceneRenderer.GetStringWidth(fonts.Font2, text2[i - text.Count]);
-                    // The second block starts 200 - text.Count*30 pixels above the centre, with
-                    // 30-pixel line spacing. With four first-list lines, that is 80 pixels above
-                    // the centre.
-                    SceneRenderer.DrawString(fonts.Font2, text2[i - text.Count], SceneRenderer.GetScreenDim() / 2 - new Vector2(stringWidth2 / 2, 200 - text.Count * 30 - (i - text.Count) * 30), c, 2001);
+                    float stringWidth = SceneRenderer.GetStringWidth(fonts.Font2, m_lOtherCredits[i - m_lMainCredits.Count]);
+                    // The second block starts 200 - m_lMainCredits.Count*30 pixels above the
+                    // centre, with 30-pixel line spacing. With four first-list lines, that is 80
+                    // pixels above the centre.
+                    SceneRenderer.DrawString(fonts.Font2, m_lOtherCredits[i - m_lMainCredits.Count], SceneRenderer.GetScreenDim() / 2 - new Vector2(stringWidth / 2, 200 - m_lMainCredits.Count * 30 - (i - m_lMainCredits.Count) * 30), c, 2001);
                 }
             }
             m_backButton.Draw(gameTime);

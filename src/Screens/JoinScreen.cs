@@ -56,7 +56,7 @@ namespace Screens
             Weapons.PointProjectileManager.Initialize();
             Enemies.LootSpawnerManager.Initialize();
             this.depth = 0;
-            this.m_bg = SpriteManager.GetSprite("images/joinScreen/joinScreen", SceneRenderer.GetScreenDim() / 2, -200);
+            this.m_bg = SpriteManager.GetSprite("images/joinScreen/joinScreen", SceneRenderer.GetScreenDim() / 2, DepthConsts.MENU_BG_DEPTH);
             this.m_playerImages = new List<SpriteImage>();
             this.m_playerImagesBlink = new List<SpriteImage>();
             this.m_playerImgOffsets = new List<Vector2>();
@@ -240,7 +240,7 @@ namespace Screens
             return true;
         }
 
-        public override void OnRegainFocus(string applicatorInfo)
+        public override void OnRegainFocus(string info)
         {
             for (int i = 0; i < 4; i++)
             {
@@ -267,8 +267,8 @@ namespace Screens
             {
                 // This is the same layout as in Update, except that with two active players each
                 // active one is placed explicitly: the first in slot order at -75 and the second
-                // at +75. This is needed because line 229 has just reset everyone to the default
-                // slots.
+                // at +75. This is needed because the loop above has just reset everyone to the
+                // default slots.
                 if (numActive == 1)
                 {
                     if (this.m_bPlayerActive[i])
@@ -311,16 +311,16 @@ namespace Screens
             List<Vector2> offsets = new List<Vector2>();
             List<Weapons.PlayerSaveData> data = new List<Weapons.PlayerSaveData>();
 
-            bool isConnected;
-            StorageDevice storageDevice = Game1.GetStorageDevice(out isConnected);
+            bool isRetrieving;
+            StorageDevice storageDevice = Game1.GetStorageDevice(out isRetrieving);
             // Save data is loaded only for active players, in slot order, which matches the order
             // of the image, offset and auto-attack lists built below. Any exception sets data to
             // null, and that null is what gets passed on, not a partial list.
-            if (!isConnected && storageDevice != null && storageDevice.IsConnected)
+            if (!isRetrieving && storageDevice != null && storageDevice.IsConnected)
             {
                 try
                 {
-                    using (StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                    using (StorageContainer storageContainer = storageDevice.OpenContainer(Constants.CONTAINER_NAME))
                     {
                         for (int i = 0; i < 4; i++)
                         {
@@ -354,7 +354,7 @@ namespace Screens
             // The join screen's walls and sensors are cleared only after the player data has been
             // gathered and just before the next screen is constructed.
             Physics.PhysicsObjectManager.Clear();
-            StartScreen s = new StartScreen(this.m_bPlayerActive, imgs, imgsB, offsets, data, this.depth, this.m_bPreSelect, this.max_depth, activeAutoAttacks, this.m_bTimerOn);
+            new StartScreen(this.m_bPlayerActive, imgs, imgsB, offsets, data, this.depth, this.m_bPreSelect, this.max_depth, activeAutoAttacks, this.m_bTimerOn);
         }
 
         public void ChangeOutfit(int playerIndex)
@@ -455,18 +455,18 @@ namespace Screens
                     // The layer depth i / 10 keeps each player's text on its own layer. The 0.8
                     // factor in the x offset matches the 0.8 text scale, so the label stays
                     // centred over the player.
-                    SceneRenderer.DrawString(fonts.debugFont, this.netWorths[i], this.m_players[i].Position + new Vector2(-0.8f * SceneRenderer.GetStringWidth(fonts.debugFont, this.netWorths[i]) / 2, -50), Color.White, new Vector2(0.8f, 0.8f), 0 + i / 10f);
+                    SceneRenderer.DrawString(fonts.debugFont, this.netWorths[i], this.m_players[i].Position + new Vector2(-0.8f * SceneRenderer.GetStringWidth(fonts.debugFont, this.netWorths[i]) / 2, -50), Color.White, new Vector2(0.8f, 0.8f), DepthConsts.MENU_PLAYER_DEPTH + i / 10f);
 
                     Color c = Color.Red;
                     if (m_players[i].AutoAttack)
                     {
                         c = Color.Lime;
                     }
-                    SceneRenderer.DrawString(fonts.debugFont, this.autoAttack[i], this.m_players[i].Position + new Vector2(-0.8f * SceneRenderer.GetStringWidth(fonts.debugFont, this.autoAttack[i]) / 2, -80), c, new Vector2(0.8f, 0.8f), 0 + i / 10f);
+                    SceneRenderer.DrawString(fonts.debugFont, this.autoAttack[i], this.m_players[i].Position + new Vector2(-0.8f * SceneRenderer.GetStringWidth(fonts.debugFont, this.autoAttack[i]) / 2, -80), c, new Vector2(0.8f, 0.8f), DepthConsts.MENU_PLAYER_DEPTH + i / 10f);
                 }
                 else
                 {
-                    SceneRenderer.DrawString(fonts.debugFont, this.m_pressA, this.m_players[i].Position + new Vector2(-SceneRenderer.GetStringWidth(fonts.debugFont, this.m_pressA) / 2, 10), Color.White, new Vector2(1, 1), 0 + i / 10f);
+                    SceneRenderer.DrawString(fonts.debugFont, this.m_pressA, this.m_players[i].Position + new Vector2(-SceneRenderer.GetStringWidth(fonts.debugFont, this.m_pressA) / 2, 10), Color.White, new Vector2(1, 1), DepthConsts.MENU_PLAYER_DEPTH + i / 10f);
                 }
             }
 
@@ -556,12 +556,12 @@ namespace Screens
             {
                 if (this.m_bStartGame && this.m_transition.IsTransitionedIn)
                 {
-                    bool isConnected;
-                    StorageDevice storageDevice = Game1.GetStorageDevice(out isConnected);
+                    bool isRetrieving;
+                    Game1.GetStorageDevice(out isRetrieving);
                     // Both the start and the join go ahead only when the out flag from
                     // GetStorageDevice is false. Otherwise the join stays pending and this branch
                     // runs again next frame.
-                    if (!isConnected)
+                    if (!isRetrieving)
                     {
                         this.StartGame();
                     }
@@ -569,12 +569,12 @@ namespace Screens
             }
             else
             {
-                bool isConnected;
-                StorageDevice storageDevice = Game1.GetStorageDevice(out isConnected);
+                bool isRetrieving;
+                StorageDevice storageDevice = Game1.GetStorageDevice(out isRetrieving);
 
                 int netWorth = 0;
                 //try to load in the saved data
-                if (!isConnected)
+                if (!isRetrieving)
                 {
                     // Save data is read only from a present, connected device. Any load failure is
                     // swallowed, so the player still joins with a net worth of 0 and max_depth
@@ -585,7 +585,7 @@ namespace Screens
                         try
                         {
                             Weapons.PlayerSaveData sData = new Weapons.PlayerSaveData();
-                            using (StorageContainer storageContainer = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                            using (StorageContainer storageContainer = storageDevice.OpenContainer(Constants.CONTAINER_NAME))
                             {
                                 sData.LoadData(storageDevice, storageContainer, this.m_iActivatePlayer);
                             }
@@ -618,8 +618,9 @@ namespace Screens
 
                     this.m_bPlayerActive[this.m_iActivatePlayer] = true;
                     // The join outfit is the player index plus one, so players 0 to 3 start in
-                    // outfits 1 to 4 and never in the blank image at index 0. Line 548 must store
-                    // the same index, or the next ChangeOutfit steps from the wrong outfit.
+                    // outfits 1 to 4 and never in the blank image at index 0. The m_iOutfitIndex
+                    // assignment below must store the same index, or the next ChangeOutfit steps
+                    // from the wrong outfit.
                     this.m_players[this.m_iActivatePlayer].SetGraphic(this.m_playerImages[this.m_iActivatePlayer + 1], this.m_playerImagesBlink[this.m_iActivatePlayer + 1], this.m_playerImgOffsets[this.m_iActivatePlayer + 1]);
                     this.m_players[this.m_iActivatePlayer].Static = false;
                     this.m_players[this.m_iActivatePlayer].GlobalCoins = netWorth;

@@ -18,7 +18,7 @@ namespace Screens
         bool m_bPaused;
         bool m_bExitMainMenu;
 
-        const int PART_SPAWN_TIME = 20;
+        const int MAX_CONTACTS = 20;
 
         string pauseString;
         List<string> buttons;
@@ -115,7 +115,7 @@ namespace Screens
                     // Contacts count up through 20, and activating at 20 wraps them to 4 rather
                     // than past the limit.
                     Physics.PhysicsObjectManager.Contacts++;
-                    if (Physics.PhysicsObjectManager.Contacts > PART_SPAWN_TIME)
+                    if (Physics.PhysicsObjectManager.Contacts > MAX_CONTACTS)
                     {
                         Physics.PhysicsObjectManager.Contacts = 4;
                     }

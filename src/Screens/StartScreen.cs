@@ -369,35 +369,35 @@ namespace Screens
             // Skipped on the preselect pass, where players first pick gear from the equip screen.
             if (!preSelect)
             {
-                float cointCoinCount = 400;
+                float enemyBudget = 400;
                 if (m_iLevelDepth < 10)
                 {
                     // This is the enemy budget. For example, depth 4 gives 300 + 120 + 100 = 520.
-                    cointCoinCount = 300 + (m_iLevelDepth * 30) + 100;
+                    enemyBudget = 300 + (m_iLevelDepth * 30) + 100;
                 }
                 else if (m_iLevelDepth < 30)
                 {
-                    cointCoinCount = 700;
+                    enemyBudget = 700;
                 }
                 else if (m_iLevelDepth < 60)
                 {
-                    cointCoinCount = 900;
+                    enemyBudget = 900;
                 }
                 else if (m_iLevelDepth < 90)
                 {
-                    cointCoinCount = 1000;
+                    enemyBudget = 1000;
                 }
                 else if (m_iLevelDepth < 100)
                 {
-                    cointCoinCount = 1100;
+                    enemyBudget = 1100;
                 }
                 // The first level gets 3 chests and every later level gets 10.
-                int fixedCount = 3;
+                int chestCount = 3;
                 if (m_iLevelDepth > 0)
                 {
-                    fixedCount = 10;
+                    chestCount = 10;
                 }
-                for (int i = 0; i < fixedCount; i++)
+                for (int i = 0; i < chestCount; i++)
                 {
                     enemies.Add(new Chest(mapBuilder.PullEmpty(), 0, m_iLevelDepth));
                     enemies.Last().SetLevelNum(m_iLevelDepth);
@@ -405,15 +405,15 @@ namespace Screens
                 if (m_iLevelDepth == 0)
                 {
                     // On depth 0 the budget 400 becomes 400 * 0.1875 = 75.
-                    cointCoinCount *= 0.1875f;
+                    enemyBudget *= 0.1875f;
                 }
                 else if (m_iLevelDepth < 30)
                 {
                     // Below depth 30 the budget is scaled by a truncated step out of 16. For depth
                     // 4 that is (int)(6.47) = 6, so 520 * 6/16 = 195.
-                    cointCoinCount *= ((int)((m_iLevelDepth / 30.0) * 11 + 5)) / 16.0f;
+                    enemyBudget *= ((int)((m_iLevelDepth / 30.0) * 11 + 5)) / 16.0f;
                 }
-                EnemySpawner.GenerateEnemies(m_iLevelDepth, eLevelType, cointCoinCount, mapBuilder, enemies);
+                EnemySpawner.GenerateEnemies(m_iLevelDepth, eLevelType, enemyBudget, mapBuilder, enemies);
             }
             Game1.SetLevel(m_iLevelDepth);
         }
@@ -588,15 +588,15 @@ namespace Screens
             else if (pass == m_iNumPlayers)
             {
                 // The minimap is hidden once every player has passed the exit.
-                bool exitOpen = true;
+                bool allPassed = true;
                 for (int i = 0; i < m_iNumPlayers; i++)
                 {
                     if (!p[i].HasPassed)
                     {
-                        exitOpen = false;
+                        allPassed = false;
                     }
                 }
-                if (!exitOpen)
+                if (!allPassed)
                 {
                     mapBuilder.DrawMinimap(gameTime, p);
                 }
@@ -852,8 +852,8 @@ namespace Screens
                     Game1.RecordPlayTime(gameTime.ElapsedMilli);
                 }
 
-                bool exitOpen = true;
-                bool shopOpen = true;
+                bool allShopsCompleted = true;
+                bool allShopsSaved = true;
                 for (int i = 0; i < m_iNumPlayers; i++)
                 {
                     // A player passes when standing on the exit while alive, when the countdown
@@ -871,18 +871,18 @@ namespace Screens
                     }
                     if (!p[i].HasCompletedShop)
                     {
-                        exitOpen = false;
-                        shopOpen = false;
+                        allShopsCompleted = false;
+                        allShopsSaved = false;
                     }
                     else if (!p[i].HasSavedShop)
                     {
-                        shopOpen = false;
+                        allShopsSaved = false;
                     }
                 }
 
                 // Everyone has finished the shop but someone has not saved yet. Those players are
                 // saved once the fade-in finishes, using the depth of the next level.
-                if (exitOpen && !shopOpen)
+                if (allShopsCompleted && !allShopsSaved)
                 {
                     if (m_transition.IsTransitionedIn && m_bStartNextLevel)
                     {
@@ -900,11 +900,11 @@ namespace Screens
                         m_transition.TransitionIn();
                     }
                 }
-                else if (exitOpen)
+                else if (allShopsCompleted)
                 {
                     // Once every player has saved, this waits for the fade to finish and then
                     // builds the next level.
-                    if (shopOpen)
+                    if (allShopsSaved)
                     {
                         if (!m_bStartNextLevel)
                         {

@@ -30,7 +30,7 @@ namespace TopDownRPGLike
 
         private static List<Screens.Screen> m_stkScreens;
 
-        private static BasicEffect b;
+        private static BasicEffect basicEffect;
         private VertexDeclaration positionColorVertexDeclaration;
         private Matrix worldMatrix;
         private Matrix viewMatrix;
@@ -40,8 +40,8 @@ namespace TopDownRPGLike
 
         private Renderer.RenderSprite m_fps;
         private string[] m_fpsStrings;
-        private List<int> Last60FramesDrawTimer;
-        private double avgDrawRate;
+        private List<int> recentDrawTimes;
+        private double avgDrawTime;
 
         static IAsyncResult getDeviceResult = null;
         static StorageDevice m_StorageDevice = null;
@@ -110,8 +110,8 @@ namespace TopDownRPGLike
             m_stkScreens = new List<Screens.Screen>();
             
             positionColorVertexDeclaration = VertexPositionColor.VertexDeclaration;
-            b = new BasicEffect(this.GraphicsDevice);
-            b.VertexColorEnabled = true;
+            basicEffect = new BasicEffect(this.GraphicsDevice);
+            basicEffect.VertexColorEnabled = true;
             
             // The camera sits at z = 1 and the world is moved to z = -1, so geometry lies 2 units
             // away, inside the 1 to 1000 clip range.
@@ -120,8 +120,8 @@ namespace TopDownRPGLike
             // Width is always mapped to 1280 virtual units, and height scales to keep the aspect
             // ratio. At 1280x720 this gives height 720 and top 0. At 1024x768 it gives 1.25 * 768
             // = 960, with top (768 - 960) / 2 = -96, so the view is centred vertically.
-            float fScreenHeight = (1280f / (float)this.GraphicsDevice.Viewport.Width) *
-                (float)this.GraphicsDevice.Viewport.Height;
+            float fScreenHeight = (1280f / this.GraphicsDevice.Viewport.Width) *
+                this.GraphicsDevice.Viewport.Height;
             projectionRect = new Rectangle(
                 0,
                 (int)((this.GraphicsDevice.Viewport.Height - fScreenHeight) / 2f), 
@@ -129,8 +129,8 @@ namespace TopDownRPGLike
                 (int)fScreenHeight);
             // Passing Bottom as the bottom edge and Top as the top makes y grow downward, matching
             // screen coordinates.
-            projectionMatrix = Matrix.CreateOrthographicOffCenter((float)projectionRect.Left, (float)projectionRect.Right,
-                (float)projectionRect.Bottom, (float)projectionRect.Top, 1f, 1000f);
+            projectionMatrix = Matrix.CreateOrthographicOffCenter(projectionRect.Left, projectionRect.Right,
+                projectionRect.Bottom, projectionRect.Top, 1f, 1000f);
 
             Renderer.SceneRenderer.SetProjectionRectSpace(projectionRect);
 
@@ -138,14 +138,14 @@ namespace TopDownRPGLike
 
             worldMatrix = Matrix.CreateTranslation(0, 0, -1f);
 
-            b.World = worldMatrix;
-            b.View = viewMatrix;
-            b.Projection = projectionMatrix;
+            basicEffect.World = worldMatrix;
+            basicEffect.View = viewMatrix;
+            basicEffect.Projection = projectionMatrix;
 
             m_stkScreens = new List<Screens.Screen>();
 
-            Last60FramesDrawTimer = new List<int>();
-            avgDrawRate = 0f;
+            recentDrawTimes = new List<int>();
+            avgDrawTime = 0f;
             SoundEffect.MasterVolume = 0.7f;
 
             base.Initialize();
@@ -156,7 +156,7 @@ namespace TopDownRPGLike
             MediaPlayer.IsRepeating = false;
 
             spriteBatch = new SpriteBatch(GraphicsDevice);
-            Renderer.SceneRenderer.SetGraphicsDevice(GraphicsDevice, graphics, b, spriteBatch, this.Content);
+            Renderer.SceneRenderer.SetGraphicsDevice(GraphicsDevice, graphics, basicEffect, spriteBatch, this.Content);
             Renderer.SpriteManager.Initialize(GraphicsDevice, this.Content);
             SoundManager.Initialize(Content);
             Skeleton.CharacterResourceManager.Initialize(Content);
@@ -279,22 +279,22 @@ namespace TopDownRPGLike
         protected override void Draw(GameTime gameTime)
         {
             Profiler.StartTimer(ProfileTypes.PROF_DRAW);
-            // Keeps only the last 20 frame times, despite the field name. For example, twenty
-            // frames of 16 ms give an average of 16 and 62.5 fps.
-            while (Last60FramesDrawTimer.Count >= 20)
+            // Keeps only the last 20 frame times. For example, twenty frames of 16 ms give an
+            // average of 16 and 62.5 fps.
+            while (recentDrawTimes.Count >= 20)
             {
-                Last60FramesDrawTimer.RemoveAt(0);
+                recentDrawTimes.RemoveAt(0);
             }
             // Milliseconds is the millisecond part of the TimeSpan (0 to 999), not its total. A
             // frame of a second or more counts only its remainder.
-            Last60FramesDrawTimer.Add(gameTime.ElapsedGameTime.Milliseconds);
+            recentDrawTimes.Add(gameTime.ElapsedGameTime.Milliseconds);
 
-            avgDrawRate = 0f;
-            foreach (int iRate in Last60FramesDrawTimer)
+            avgDrawTime = 0f;
+            foreach (int iTime in recentDrawTimes)
             {
-                avgDrawRate += iRate;
+                avgDrawTime += iTime;
             }
-            avgDrawRate /= Last60FramesDrawTimer.Count();
+            avgDrawTime /= recentDrawTimes.Count();
             
 
             m_tDrawTracker.Update(gameTime);
@@ -366,25 +366,18 @@ namespace TopDownRPGLike
             }
             
 
-            Color DrawColor = Color.LightBlue;
-           
-            if (gameTime.ElapsedGameTime.Milliseconds > 300)
-            {
-                DrawColor = Color.Red;
-            }
-
             // Bands by average fps: 59 and up is lime, 50 and up (1000/20) is yellow, 40 and up
             // (1000/25) is red, and below 40 is purple. If every stored frame is 0 ms, the
             // division gives Infinity, which reads as lime.
-            if (1000.0 / avgDrawRate >= 59.0)
+            if (1000.0 / avgDrawTime >= 59.0)
             {
                 m_fps.Color = Color.Lime;
             }
-            else if (1000.0 / avgDrawRate >= (1000.0 / 20.0))
+            else if (1000.0 / avgDrawTime >= (1000.0 / 20.0))
             {
                 m_fps.Color = Color.Yellow;
             }
-            else if (1000.0 / avgDrawRate >= (1000.0 / 25.0))
+            else if (1000.0 / avgDrawTime >= (1000.0 / 25.0))
             {
                 m_fps.Color = Color.Red;
             }
@@ -566,7 +559,7 @@ namespace TopDownRPGLike
             {
                 m_bSaveOptionsRequested = true;
                 bool isRetrieving;
-                StorageDevice storageDevice = (StorageDevice)GetStorageDevice(out isRetrieving);
+                GetStorageDevice(out isRetrieving);
             }
 
         }
@@ -577,7 +570,7 @@ namespace TopDownRPGLike
             {
                 m_bLoadOptionsRequested = true;
                 bool isRetrieving;
-                StorageDevice storageDevice = (StorageDevice)GetStorageDevice(out isRetrieving);
+                GetStorageDevice(out isRetrieving);
             }
         }
 
@@ -592,10 +585,10 @@ namespace TopDownRPGLike
                 try
                 {
                     bool isRetrieving;
-                    StorageDevice storageDevice = (StorageDevice)GetStorageDevice(out isRetrieving);
+                    StorageDevice storageDevice = GetStorageDevice(out isRetrieving);
                     if (!isRetrieving)
                     {
-                        if (storageDevice != null && storageDevice.IsConnected == true)
+                        if (storageDevice != null && storageDevice.IsConnected)
                         {
                             optionSet saveData = new optionSet();
                             // Load accepts only version 1. Any other value resets the options to
@@ -606,9 +599,9 @@ namespace TopDownRPGLike
                             saveData.MessageDisplayed = m_bMessageDisplayed;
                             saveData.MessageDisplayMinute = m_iMessageDisplayMinute;
                             saveData.TimePlayed = m_iTimePlayed;
-                            using (StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                            using (StorageContainer container = storageDevice.OpenContainer(Constants.CONTAINER_NAME))
                             {
-                                string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
+                                string file = System.IO.Path.Combine(container.Path, Constants.PLAYTEST_DEFINE_NAME + ".sav");
                                 // FileMode.Create replaces any earlier save file.
                                 using (FileStream stream = System.IO.File.Open(file, FileMode.Create))
                                 {
@@ -639,14 +632,14 @@ namespace TopDownRPGLike
             else if (m_bLoadOptionsRequested)
             {
                 bool isRetrieving;
-                StorageDevice storageDevice = (StorageDevice)GetStorageDevice(out isRetrieving);
-                if (!isRetrieving && storageDevice != null && storageDevice.IsConnected == true)
+                StorageDevice storageDevice = GetStorageDevice(out isRetrieving);
+                if (!isRetrieving && storageDevice != null && storageDevice.IsConnected)
                 {
                     try
                     {
-                        using (StorageContainer container = storageDevice.OpenContainer("MegaMonsterManiaStorage"))
+                        using (StorageContainer container = storageDevice.OpenContainer(Constants.CONTAINER_NAME))
                         {
-                            string file = System.IO.Path.Combine(container.Path, "PlaytestReview.sav");
+                            string file = System.IO.Path.Combine(container.Path, Constants.PLAYTEST_DEFINE_NAME + ".sav");
                             // Saving is allowed as soon as the container opens, even when no save
                             // file exists yet or the file then fails to read.
                             m_bCanSave = true;
@@ -654,9 +647,8 @@ namespace TopDownRPGLike
                             {
                                 using (FileStream stream = System.IO.File.Open(file, FileMode.Open))
                                 {
-                                    optionSet saveData = new optionSet();
                                     XmlSerializer serializer = new XmlSerializer(typeof(optionSet));
-                                    saveData = (optionSet)serializer.Deserialize(stream);
+                                    optionSet saveData = (optionSet)serializer.Deserialize(stream);
                                     if (saveData.SaveVersion == 1)
                                     {
                                         m_bMessageDisplayed = saveData.MessageDisplayed;
@@ -710,10 +702,10 @@ namespace TopDownRPGLike
             if (m_bCanSave)
             {
                 bool isRetrieving;
-                StorageDevice storageDevice = (StorageDevice)GetStorageDevice(out isRetrieving);
+                StorageDevice storageDevice = GetStorageDevice(out isRetrieving);
                 if (!isRetrieving)
                 {
-                    if (storageDevice == null || storageDevice.IsConnected == false)
+                    if (storageDevice == null || !storageDevice.IsConnected)
                     {
                         m_bCanSave = false;
                     }
@@ -851,7 +843,7 @@ namespace TopDownRPGLike
         {
             // Play time in ms over the display minute in ms. With the default of 8 minutes, 240000
             // ms gives 240000 / 480000, which is 50.
-            return (int)(100f * (float)m_iPlayTime / (float)(m_iMessageDisplayMinute * 1000 * 60));
+            return (int)(100f * m_iPlayTime / (m_iMessageDisplayMinute * 1000 * 60));
         }
 
         public static void RecordPlayTime(int i)
