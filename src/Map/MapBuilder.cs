@@ -94,13 +94,13 @@ namespace Map {
             if ( type == LEVEL_TYPES.CANYON )
                 m_bg.Color = new Color( ( byte )( 255.0 / 3.9 ), ( byte )( 183.0 / 3.9 ), ( byte )( 113.0 / 3.9 ) );
             else if ( type == LEVEL_TYPES.DUNGEON )
-                m_bg.Color = new Color( ( byte )( 52 ), ( byte )( 47 ), ( byte )( 43 ) );
+                m_bg.Color = new Color( 52, 47, 43 );
             else if ( type == LEVEL_TYPES.FOREST )
-                m_bg.Color = new Color( ( byte )( 115 ), ( byte )( 157 ), ( byte )( 86 ) );
+                m_bg.Color = new Color( 115, 157, 86 );
             else if ( type == LEVEL_TYPES.ICE )
-                m_bg.Color = new Color( ( byte )( 175 ), ( byte )( 199 ), ( byte )( 202 ) );
+                m_bg.Color = new Color( 175, 199, 202 );
             else if ( type == LEVEL_TYPES.PYRAMID )
-                m_bg.Color = new Color( ( byte )( 222 ), ( byte )( 200 ), ( byte )( 150 ) );
+                m_bg.Color = new Color( 222, 200, 150 );
 
             if ( type == LEVEL_TYPES.ICE )
                 map_file = MAP_ICE;
@@ -130,7 +130,7 @@ namespace Map {
 
                     for ( int j = 0; j < MAPDIM; j++ ) {
                         
-                        if ( i == 50 && j == 50 ) {
+                        if ( i == MAPDIM / 2 && j == MAPDIM / 2 ) {
                             levelMap[ i, j ] = 0;
                         } else {
                             levelMap[i, j] = 1;
@@ -147,11 +147,11 @@ namespace Map {
 
             // Both minimap textures have one texel per cell, row-major with index y*MAPDIM + x.
             // Fog starts as the plain map colour and is revealed by ClearFogArea.
-            m_texColors = new Color[ 100 * 100 ];
+            m_texColors = new Color[ MAPDIM * MAPDIM ];
             m_tex = new Texture2D( SceneRenderer.GetGraphicsDevice( ), levelMap.GetLength( 0 ), levelMap.GetLength( 1 ) );
             m_tex.GetData<Color>( m_texColors );
 
-            m_texFogColors = new Color[ 100 * 100 ];
+            m_texFogColors = new Color[ MAPDIM * MAPDIM ];
             m_texFog = new Texture2D( SceneRenderer.GetGraphicsDevice( ), levelMap.GetLength( 0 ), levelMap.GetLength( 1 ) );
             m_texFog.GetData<Color>( m_texFogColors );
 
@@ -159,7 +159,7 @@ namespace Map {
 
             // m_enabledMap is static, so building a new map resets the enable counts shared by
             // IsInEnabledRange.
-            m_enabledMap = new byte[ 100, 100 ];
+            m_enabledMap = new byte[ MAPDIM, MAPDIM ];
                        
 
             byte fogA = 180;
@@ -175,23 +175,23 @@ namespace Map {
                     if ( levelMap[ j, i ] == 1 ) {
                         int numAround = NumWallsAround( j, i );
 
-                        bool specialImg = false;
+                        bool enclosed = false;
 
                         // A wall with all 8 neighbours walled is interior rock, and gets no sprite
                         // and no physics body. On the border a wall has only 5 neighbours, and in
                         // a corner only 3, so the same "fully enclosed" test uses those counts
                         // there.
                         if ( numAround == 8 ) {
-                            specialImg = true;
+                            enclosed = true;
                         }
-                        else if ( numAround == 5 && ( i == 0 || j == 0 || i == 99 || j == 99 ) ) {
-                            specialImg = true;
+                        else if ( numAround == 5 && ( i == 0 || j == 0 || i == MAPDIM - 1 || j == MAPDIM - 1 ) ) {
+                            enclosed = true;
                         }
-                        if( numAround == 3 && ( i == 0 || i == 99 ) && ( j == 0 || j == 99 ) ) {
-                            specialImg = true;
+                        if( numAround == 3 && ( i == 0 || i == MAPDIM - 1 ) && ( j == 0 || j == MAPDIM - 1 ) ) {
+                            enclosed = true;
                         }
                         
-                        if( !specialImg ) {
+                        if( !enclosed ) {
                             AddWall( i, j );
                         }
 
@@ -200,28 +200,28 @@ namespace Map {
                         // fog texel stays fully transparent.
                         float dist = DistToClosestFloor( j, i, 5 );
 
-                        Color fogger = Color.Black;
-                        fogger.A = fogA;
-                        Color patcher = Color.Black;
-                        patcher.A = 0;
+                        Color mapColor = Color.Black;
+                        mapColor.A = fogA;
+                        Color fogColor = Color.Black;
+                        fogColor.A = 0;
 
                         if ( dist < 5 ) {
-                            fogger =  new Color( new Vector3( dist / 5 ) );
-                            fogger.A = fogA;
+                            mapColor =  new Color( new Vector3( dist / 5 ) );
+                            mapColor.A = fogA;
 
-                            patcher.A = fogA;
+                            fogColor.A = fogA;
                         }
 
-                        for ( int l = 0; l < 1; l++ ) {
-                            for ( int k = 0; k < 1; k++ ) {
+                        for ( int l = 0; l < MAP_CELL_SCALE; l++ ) {
+                            for ( int k = 0; k < MAP_CELL_SCALE; k++ ) {
 
                                 // With l = k = 0 the index is i + MAPDIM*j, the texel of column i,
                                 // row j.
                                 int bas = i + l + MAPDIM * j + k * MAPDIM;
 
-                                m_texColors[bas] = fogger;
+                                m_texColors[bas] = mapColor;
 
-                                m_texFogColors[bas] = patcher;
+                                m_texFogColors[bas] = fogColor;
                                     
                             }
                         }
@@ -230,8 +230,8 @@ namespace Map {
                     else {
                         AddFloor( i, j );
 
-                        for ( int l = 0; l < 1; l++ ) {
-                            for ( int k = 0; k < 1; k++ ) {
+                        for ( int l = 0; l < MAP_CELL_SCALE; l++ ) {
+                            for ( int k = 0; k < MAP_CELL_SCALE; k++ ) {
 
                                 int bas = i + l + MAPDIM * j + k * MAPDIM;
 
@@ -256,7 +256,7 @@ namespace Map {
             SpriteManager.SetSpecialPage( m_tex, "mapCustom" );
             SpriteManager.SetSpecialPage( m_texFog, "mapCustomFog" );
 
-            m_sprMap = SpriteManager.GetSprite( "mapCustom", new Vector2( ), 1000 );
+            m_sprMap = SpriteManager.GetSprite( "mapCustom", new Vector2( ), DepthConsts.HUD_MAP );
             m_sprFog = SpriteManager.GetSprite( "mapCustomFog", new Vector2( ), DepthConsts.HUD_MAP_PLAYER + .01f );
 
             m_sprMapPlayerPoint = new RenderSprite[ 4 ];
@@ -272,7 +272,7 @@ namespace Map {
             m_vStartPoint = empties[ ( int )SceneRenderer.GetRand( 0, empties.Count ) ];
             empties.Remove( m_vStartPoint );
 
-            List<Vector2> backupEmpties = new List<Vector2>( );
+            List<Vector2> nearStartEmpties = new List<Vector2>( );
 
             if ( preselect ) {
 
@@ -292,13 +292,13 @@ namespace Map {
 
                     float thisDist = ( v - m_vStartPoint ).Length( );
                     if ( thisDist < minDist ) {
-                        backupEmpties.Add( v );
+                        nearStartEmpties.Add( v );
                     }
-                    else if ( ( v - m_vStartPoint ).Length( ) > 2 * dist ) {
+                    else if ( thisDist > 2 * dist ) {
                         m_vEndPoint = v;
                         dist = thisDist;
                     }
-                    else if ( ( v - m_vStartPoint ).Length( ) > dist ) {
+                    else if ( thisDist > dist ) {
                         if ( SceneRenderer.GetRand( 0, 1 ) < .01f ) {
                             m_vEndPoint = v;
                             dist = thisDist;
@@ -307,7 +307,7 @@ namespace Map {
 
                 }
 
-                foreach ( Vector2 v in backupEmpties ) {
+                foreach ( Vector2 v in nearStartEmpties ) {
                     empties.Remove( v );
 
                 }
@@ -531,12 +531,12 @@ namespace Map {
 
             for ( int i = 0; i < numRooms; i++ ) {
 
-                // A step of length 3 in a random direction. Rotate writes the rotated step into
-                // cache, and v is then reset to the centre (50,50).
+                // A step of length 3 in a random direction. Rotate writes the rotated vector into
+                // step, and v is then reset to the centre (50,50).
                 Vector2 v = new Vector2( 0, -3 );
 
-                Vector2 cache = new Vector2( );
-                VectorTools.Rotate(ref v, SceneRenderer.GetRand( 0, ( float )Math.PI * 2 ), ref cache );
+                Vector2 step = new Vector2( );
+                VectorTools.Rotate(ref v, SceneRenderer.GetRand( 0, ( float )Math.PI * 2 ), ref step );
 
                 v = new Vector2( MAPDIM / 2 );
 
@@ -547,7 +547,7 @@ namespace Map {
                 while ( !RoomFits( v, mapBlocks[ index ] ) && ( v.X > 0 && v.X < MAPDIM - 1 &&
                     v.Y > 0 && v.Y < MAPDIM - 1 ) ) {
                     // we do not want self intersection
-                    v += cache;
+                    v += step;
                 }
 
                 if ( v.X > 0 && v.X < MAPDIM - 1 && v.Y > 0 && v.Y < MAPDIM - 1 ) {
@@ -956,8 +956,8 @@ namespace Map {
         private int NumWallsAround( int x, int y ) {
             int total = 0;
 
-            for ( int i = Math.Max(0,x-1); i <= Math.Min(99,x+1); i++ ) {
-                for ( int j = Math.Max(0,y-1); j <= Math.Min(99,y+1); j++ ) {
+            for ( int i = Math.Max(0,x-1); i <= Math.Min(MAPDIM - 1,x+1); i++ ) {
+                for ( int j = Math.Max(0,y-1); j <= Math.Min(MAPDIM - 1,y+1); j++ ) {
 
                     if( i == x && j == y ) { continue; }
 
@@ -1002,12 +1002,12 @@ namespace Map {
             string mapImgInnerKey = WALL_IMG_INNER;
             string mapImgOuterKey = WALL_IMG_OUTER;
 
-            int isOffset = 0;
+            int offset = 0;
             int invert = 1;
-            float surfDepth = -90f;
+            float surfDepth = DepthConsts.WALL_DEPTH;
 
             if ( !IsFull( x, y ) ) {
-                isOffset = CELL_SIZE;
+                offset = CELL_SIZE;
                 invert = -1;
 
                 fullness = NotFull;
@@ -1015,12 +1015,12 @@ namespace Map {
                 mapImgInnerKey = FLOOR_IMG_INNER;
                 mapImgOuterKey = FLOOR_IMG_OUTER;
 
-                surfDepth = -100f;
+                surfDepth = DepthConsts.FLOOR_DEPTH;
             }
 
             // Half-cell x = 3 is placed at 50 + 3*100 = 350, the centre of the 100-px quadrant in
             // world pixels.
-            Vector2 mapEdge = new Vector2( 50 + x * 200 / 2, 50 + y * 200 / 2 );
+            Vector2 quadCentre = new Vector2( 50 + x * CELL_SIZE / 2, 50 + y * CELL_SIZE / 2 );
 
             if ( !fullness( x + 1, y + 1 ) && fullness( x, y + 1 ) && fullness( x + 1, y ) ) {
                 SpriteImage img;
@@ -1033,14 +1033,14 @@ namespace Map {
                         map_file + mapImgOuterKey, new Rectangle( 0, 0, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x, y + 1 ) && fullness( x + 1, y ) && fullness( x - 1, y ) ) {
                 SpriteImage img = SpriteManager.GetImage(
-                     map_file + mapImgOuterKey, new Rectangle( 0 + isOffset + invert * MAPDIM, 0 + isOffset, MAPDIM, MAPDIM ) );
+                     map_file + mapImgOuterKey, new Rectangle( 0 + offset + invert * MAPDIM, 0 + offset, MAPDIM, MAPDIM ) );
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x - 1, y + 1 ) && fullness( x - 1, y ) && fullness( x, y + 1 ) ) {
@@ -1052,21 +1052,21 @@ namespace Map {
                     img = SpriteManager.GetImage(
                       map_file + mapImgOuterKey, new Rectangle( CELL_SIZE, 0, MAPDIM, MAPDIM ) );
                 }
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x + 1, y ) && fullness( x, y - 1 ) && fullness( x, y + 1 ) ) {
                 SpriteImage img = SpriteManager.GetImage(
-                      map_file + mapImgOuterKey, new Rectangle( 0 + isOffset, 0 + isOffset + invert * MAPDIM, MAPDIM, MAPDIM ) );
+                      map_file + mapImgOuterKey, new Rectangle( 0 + offset, 0 + offset + invert * MAPDIM, MAPDIM, MAPDIM ) );
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x - 1, y ) && fullness( x, y - 1 ) && fullness( x, y + 1 ) ) {
                 SpriteImage img = SpriteManager.GetImage(
-                   map_file + mapImgOuterKey, new Rectangle( 0 + isOffset + invert * CELL_SIZE, 0 + isOffset + invert * MAPDIM, MAPDIM, MAPDIM ) );
+                   map_file + mapImgOuterKey, new Rectangle( 0 + offset + invert * CELL_SIZE, 0 + offset + invert * MAPDIM, MAPDIM, MAPDIM ) );
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x + 1, y - 1 ) && fullness( x, y - 1 ) && fullness( x + 1, y ) ) {
@@ -1080,14 +1080,14 @@ namespace Map {
                    map_file + mapImgOuterKey, new Rectangle( 0, CELL_SIZE, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x, y - 1 ) && fullness( x + 1, y ) && fullness( x - 1, y ) ) {
                 SpriteImage img = SpriteManager.GetImage(
-                      map_file + mapImgOuterKey, new Rectangle( 0 + isOffset + invert * MAPDIM, 0 + isOffset + invert * CELL_SIZE, MAPDIM, MAPDIM ) );
+                      map_file + mapImgOuterKey, new Rectangle( 0 + offset + invert * MAPDIM, 0 + offset + invert * CELL_SIZE, MAPDIM, MAPDIM ) );
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             if ( !fullness( x - 1, y - 1 ) && fullness( x, y - 1 ) && fullness( x - 1, y ) ) {
@@ -1100,7 +1100,7 @@ namespace Map {
                      map_file + mapImgOuterKey, new Rectangle( CELL_SIZE, CELL_SIZE, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth );
+                return new RenderSprite( img, quadCentre, surfDepth );
             }
 
             // The two-open-side corner rules are drawn 0.001 deeper than edge tiles, for draw
@@ -1116,7 +1116,7 @@ namespace Map {
                     map_file + mapImgInnerKey, new Rectangle( 0, 0, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth + .001f );
+                return new RenderSprite( img, quadCentre, surfDepth + .001f );
 
             }
             if ( !fullness( x, y - 1 ) && !fullness( x + 1, y ) && fullness( x, y + 1 ) && fullness( x - 1, y ) ) {
@@ -1130,7 +1130,7 @@ namespace Map {
                     map_file + mapImgInnerKey, new Rectangle( 0 + invert * MAPDIM, 0, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth + .001f );
+                return new RenderSprite( img, quadCentre, surfDepth + .001f );
 
             }
             if ( !fullness( x, y + 1 ) && !fullness( x - 1, y ) && fullness( x, y - 1 ) && fullness( x + 1, y ) ) {
@@ -1144,7 +1144,7 @@ namespace Map {
                     map_file + mapImgInnerKey, new Rectangle( 0, 0 + invert * MAPDIM, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth + .001f );
+                return new RenderSprite( img, quadCentre, surfDepth + .001f );
             }
             if ( !fullness( x, y + 1 ) && !fullness( x + 1, y ) && fullness( x, y - 1 ) && fullness( x - 1, y ) ) {
                 SpriteImage img;
@@ -1158,7 +1158,7 @@ namespace Map {
                    map_file + mapImgInnerKey, new Rectangle( 0 + invert * MAPDIM, 0 + invert * MAPDIM, MAPDIM, MAPDIM ) );
                 }
 
-                return new RenderSprite( img, mapEdge, surfDepth + .001f );
+                return new RenderSprite( img, quadCentre, surfDepth + .001f );
             }
 
             // A floor quadrant with no edge falls back to the plain centre tile, so floor cells
@@ -1167,7 +1167,7 @@ namespace Map {
                 SpriteImage img = SpriteManager.GetImage(
                       map_file + mapImgOuterKey, new Rectangle( MAPDIM, MAPDIM, MAPDIM, MAPDIM ) );
 
-                return new RenderSprite( img, mapEdge, surfDepth + .001f );
+                return new RenderSprite( img, quadCentre, surfDepth + .001f );
             }
 
 
@@ -1281,9 +1281,9 @@ namespace Map {
             }
 
 
-            // Spawn point in world pixels: cell (3,4) gives (700, 900). It is offset by MAPDIM
-            // (100), half of CELL_SIZE, so it lands on the cell centre only because 100 = 200/2.
-            empties.Add( new Vector2( MAPDIM + CELL_SIZE * xInd, MAPDIM + CELL_SIZE * yInd ) );
+            // Spawn point in world pixels: cell (3,4) gives (700, 900). It is offset by half of
+            // CELL_SIZE, so it lands on the cell centre.
+            empties.Add( new Vector2( CELL_SIZE / 2 + CELL_SIZE * xInd, CELL_SIZE / 2 + CELL_SIZE * yInd ) );
 
         }
 
@@ -1298,11 +1298,11 @@ namespace Map {
 
             s = s / 2 + CELL_SIZE;
 
-            int xMin = ( int )Math.Floor( ( SceneRenderer.GetCameraPosition( ).X - s / 2 ) / ( float )CELL_SIZE );
-            int yMin = ( int )Math.Floor( ( SceneRenderer.GetCameraPosition( ).Y - s / 2 ) / ( float )CELL_SIZE );
+            int xMin = ( int )Math.Floor( ( SceneRenderer.GetCameraPosition( ).X - s / 2 ) / CELL_SIZE );
+            int yMin = ( int )Math.Floor( ( SceneRenderer.GetCameraPosition( ).Y - s / 2 ) / CELL_SIZE );
 
-            int xMax = xMin + ( int )Math.Ceiling( ( float )s / ( float )CELL_SIZE ) + 1;
-            int yMax = yMin + ( int )Math.Ceiling( ( float )s / ( float )CELL_SIZE ) + 1;
+            int xMax = xMin + ( int )Math.Ceiling( s / CELL_SIZE ) + 1;
+            int yMax = yMin + ( int )Math.Ceiling( s / CELL_SIZE ) + 1;
 
             for ( int i = xMin - 1; i < xMax + 1; i++ ) {
                 for ( int j = yMin - 1; j < yMax + 1; j++ ) {
@@ -1324,37 +1324,37 @@ namespace Map {
             m_sprMap.Position = SceneRenderer.GetCameraPosition( );
 
 
-            // Minimap pixels per texel: 300 / 100 = 3. A world position divided by 200 gives its
-            // cell, so a player at x = 4000 is drawn 60 px from the map's left edge.
+            // Minimap pixels per texel: 300 / 100 = 3. A world position divided by CELL_SIZE gives
+            // its cell, so a player at x = 4000 is drawn 60 px from the map's left edge.
             float ratio = m_sprMap.SurfaceScale.X / m_sprMap.Texture.Width;
 
             foreach ( Player p in players ) {
 
-                m_sprMapPlayerPoint[ p.GetControllerId( ) ].Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + 1 * ratio * p.Position / 200;
+                m_sprMapPlayerPoint[ p.GetControllerId( ) ].Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + MAP_CELL_SCALE * ratio * p.Position / CELL_SIZE;
                 m_sprMapPlayerPoint[ p.GetControllerId( ) ].SurfaceScale = new Vector2(10,10);
                 m_sprMapPlayerPoint[ p.GetControllerId( ) ].Draw( gameTime );
 
                 // Reveal happens before the upload below, so this frame's fog already shows it.
-                ClearFogArea( 1 * p.Position / 200, MAP_CLEAR_RADIUS );
+                ClearFogArea( MAP_CELL_SCALE * p.Position / CELL_SIZE, MAP_CLEAR_RADIUS );
 
             }
 
             m_texFog.SetData<Color>( m_texFogColors );
 
-            m_sprMapStart.Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + 1 * ratio * m_vStartPoint / 200;
+            m_sprMapStart.Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + MAP_CELL_SCALE * ratio * m_vStartPoint / CELL_SIZE;
             m_sprMapStart.Draw( gameTime );
 
             // The exit marker is shown only once its texel is revealed, meaning its fog colour
             // equals its map colour. The centre offset takes the exit back to its cell index.
-            Color oldFogColor = m_texFogColors[
+            Color exitFogColor = m_texFogColors[
                 ( ( int )( m_vEndPoint.Y - CELL_SIZE / 2 ) / CELL_SIZE ) * MAPDIM + ( int )( ( m_vEndPoint.X - CELL_SIZE / 2 ) / CELL_SIZE ) ];
 
-            Color oldColor = m_texColors[
+            Color exitMapColor = m_texColors[
                 ( ( int )( m_vEndPoint.Y - CELL_SIZE / 2 ) / CELL_SIZE ) * MAPDIM + ( int )( ( m_vEndPoint.X - CELL_SIZE / 2 ) / CELL_SIZE ) ];
 
-            if ( oldFogColor == oldColor ) {
+            if ( exitFogColor == exitMapColor ) {
 
-                m_sprMapEnd.Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + 1 * ratio * m_vEndPoint / 200;
+                m_sprMapEnd.Position = ( m_sprMap.Position - m_sprMap.SurfaceScale / 2 ) + MAP_CELL_SCALE * ratio * m_vEndPoint / CELL_SIZE;
                 m_sprMapEnd.Draw( gameTime );
             }
 
@@ -1376,8 +1376,8 @@ namespace Map {
                 for ( int i = -radius; i < radius; i++ ) {
                     for ( int j = -radius; j < radius; j++ ) {
 
-                        int xx = ( int )j + ( int )( pos.X );
-                        int yy = ( int )i + ( int )( pos.Y );
+                        int xx = j + ( int )pos.X;
+                        int yy = i + ( int )pos.Y;
 
                         int ind = yy * MAPDIM + xx;
 
@@ -1453,14 +1453,14 @@ namespace Map {
 
                 // When X did not change, displayMinX stays -1 and the max is -1 too, which clamps
                 // to an empty range.
-                displayMaxX = displayMinX + System.Math.Abs( deltaX );
+                displayMaxX = displayMinX + Math.Abs( deltaX );
 
                 displayMinY = lastStartY[ h ];
                 displayMaxY = lastStartY[ h ] + ( distCheck ) + 1;
 
                 // A jump of a full window or more means old and new windows do not overlap, so the
                 // whole old window is released at once.
-                if ( System.Math.Abs( deltaX ) >= ( distCheck ) || System.Math.Abs( deltaY ) >= ( distCheck ) ) {
+                if ( Math.Abs( deltaX ) >= ( distCheck ) || Math.Abs( deltaY ) >= ( distCheck ) ) {
                     displayMinX = lastStartX[ h ];
                     displayMinY = lastStartY[ h ];
 
@@ -1514,11 +1514,11 @@ namespace Map {
                     displayMinY = lastStartY[ h ] + ( distCheck ) + ( deltaY + 1 );
                 }
 
-                displayMaxY = displayMinY + System.Math.Abs( deltaY );
+                displayMaxY = displayMinY + Math.Abs( deltaY );
 
                 // After a full jump the first pass already released the whole old window, so this
                 // strip is emptied.
-                if ( System.Math.Abs( deltaX ) >= ( distCheck ) || System.Math.Abs( deltaY ) >= ( distCheck ) ) {
+                if ( Math.Abs( deltaX ) >= ( distCheck ) || Math.Abs( deltaY ) >= ( distCheck ) ) {
                     displayMinX = 0;
                     displayMinY = 0;
                     displayMaxX = 0;
@@ -1554,12 +1554,12 @@ namespace Map {
                     displayMinX = startX[ h ];
                 }
 
-                displayMaxX = displayMinX + System.Math.Abs( deltaX );
+                displayMaxX = displayMinX + Math.Abs( deltaX );
                 displayMinY = startY[ h ];
                 displayMaxY = startY[ h ] + ( distCheck ) + 1;
 
                 // After a full jump the whole new window is claimed here.
-                if ( System.Math.Abs( deltaX ) >= ( distCheck ) || System.Math.Abs( deltaY ) >= ( distCheck ) ) {
+                if ( Math.Abs( deltaX ) >= ( distCheck ) || Math.Abs( deltaY ) >= ( distCheck ) ) {
                     displayMinX = startX[ h ];
                     displayMinY = startY[ h ];
 
@@ -1602,9 +1602,9 @@ namespace Map {
                 }
 
 
-                displayMaxY = displayMinY + System.Math.Abs( deltaY );
+                displayMaxY = displayMinY + Math.Abs( deltaY );
 
-                if ( System.Math.Abs( deltaX ) >= ( distCheck ) || System.Math.Abs( deltaY ) >= ( distCheck ) ) {
+                if ( Math.Abs( deltaX ) >= ( distCheck ) || Math.Abs( deltaY ) >= ( distCheck ) ) {
                     displayMinX = 0;
                     displayMinY = 0;
                     displayMaxX = 0;
@@ -1644,7 +1644,7 @@ namespace Map {
                 // Without UpdateByPlayerMode, wall bodies are always disabled here, and only
                 // RegisterPosition turns them on.
                 if ( PhysicsObjectManager.UpdateByPlayerMode ) {
-                    levelMapPhysics[ x, y ].Enabled = !( m_enabledMap[ x, y ] == 0 );
+                    levelMapPhysics[ x, y ].Enabled = m_enabledMap[ x, y ] != 0;
                 } else {
                     levelMapPhysics[ x, y ].Enabled = false;
                 }
@@ -1659,8 +1659,8 @@ namespace Map {
         /// them again; HandlePoint or Update do that on a later count change.
         /// </summary>
         public void RegisterPosition( Vector2 v ) {
-            int x = ( int )( Math.Floor( v.X / 200 ) ) - 1;
-            int y = ( int )( Math.Floor( v.Y / 200 ) ) - 1;
+            int x = ( int )( Math.Floor( v.X / CELL_SIZE ) ) - 1;
+            int y = ( int )( Math.Floor( v.Y / CELL_SIZE ) ) - 1;
 
             for ( int i = x; i <= x + 2; i++ ) {
                 for ( int j = y; j <= y + 2; j++ ) {
@@ -1709,7 +1709,7 @@ namespace Map {
         /// pos is in cell indices, not world units, and it is not bounds-checked.
         /// </summary>
         public static bool IsInEnabledRange( Vector2 pos ) {
-            return MapBuilder.m_enabledMap[ ( int )pos.X, ( int )pos.Y ] > 0;
+            return m_enabledMap[ ( int )pos.X, ( int )pos.Y ] > 0;
         }
     }
 }

@@ -32,22 +32,22 @@ namespace TopDownRPGLike.Tests
         {
             Screens.StartScreen level = Level.Start(m_game, players);
             Map.MapBuilder map = Level.Get<Map.MapBuilder>(level, "mapBuilder");
-            Player[] p = Level.Players(level);
+            Player[] joined = Level.Players(level);
             List<EnemyBase> enemies = Level.Enemies(level);
 
-            Assert.Equal(players, p.Length);
+            Assert.Equal(players, joined.Length);
             Assert.Equal(players + 2, level.NumDrawPasses());
             Assert.Equal(3, enemies.Count(e => e is Chest));
             Assert.True(enemies.Count > 3);
             Assert.All(enemies, e => Assert.True(map.IsOnClearGround(e.Position)));
-            Assert.All(p, pl => Assert.True(map.IsOnClearGround(pl.Position)));
+            Assert.All(joined, pl => Assert.True(map.IsOnClearGround(pl.Position)));
 
-            Vector2 start = p[0].Position;
+            Vector2 start = joined[0].Position;
             m_game.Hold(Keys.D);
             m_game.Frames(20);
             m_game.Hold();
-            Assert.NotEqual(start, p[0].Position);
-            Assert.True(map.IsOnClearGround(p[0].Position));
+            Assert.NotEqual(start, joined[0].Position);
+            Assert.True(map.IsOnClearGround(joined[0].Position));
         }
 
         [Fact]
@@ -237,7 +237,7 @@ namespace TopDownRPGLike.Tests
                     {
                         for (int i = 0; i < players.Length; i++)
                         {
-                            players[i].Position = new Vector2(x * 200 + 100 - 60 * i, y * 200 + 100);
+                            players[i].Position = new Vector2(x * Map.MapBuilder.CELL_SIZE + Map.MapBuilder.CELL_SIZE / 2 - 60 * i, y * Map.MapBuilder.CELL_SIZE + Map.MapBuilder.CELL_SIZE / 2);
                         }
                         game.Frames(2);
                         return players;
