@@ -7,8 +7,8 @@ namespace Enemies
     public class Frog : Enemies.SteadyMover
     {
         /// <summary>
-        /// Poison melee enemy whose 0 in the speed slot, where others pass 400 to 8000, suggests it
-        /// moves in bursts.
+        /// Poison melee enemy with a walk speed of 0, where others pass 100 to 8000, so it moves
+        /// only by its leaps.
         /// </summary>
         public Frog(Vector2 pos)
         {
