@@ -55,7 +55,6 @@ namespace Enemies
             PhysicsObjectManager.AddEnemyGeom(m_lBlock.Last(), this);
             m_DmgParticleSpawner = new CharacterParticleSpawner(m_lSprCharacter[0], 200);
 
-            // Passes 8.0f and 0 to SetCost.
             SetCost(8.0f, 0);
         }
 

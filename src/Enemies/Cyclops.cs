@@ -22,7 +22,7 @@ namespace Enemies
         {
 
             // A physical-only Cyclops hits for 30. An elemental one trades 5 of that physical
-            // damage for 10 elemental damage with a second value of 50.
+            // damage for 10 elemental damage with a defence of 50.
             m_properties.SetProperty(AttackProperties.PHYSICAL, 30, 0);
             if (element != AttackProperties.PHYSICAL)
             {

@@ -16,8 +16,8 @@ namespace Enemies
             RenderSprite spr = SpriteManager.GetSprite("images/fullspritesheet", new Rectangle(109, 989, 32, 32), Vector2.Zero, DepthConsts.ENEMY_DEPTH);
             Initialize(pos,spr,new Vector2(32,32),500,1000,2000,0,70,BASE_ATTACK_SPEED);
             SpriteImage img = SpriteManager.GetImage("images/fullspritesheet", new Rectangle(408, 228, 35, 35));
-            // Fires straight with a 900 and 1000 setting and a 16-unit offset, half the 32-unit
-            // body height.
+            // Fires straight at a speed of 900 and a range of 1000, from a 16-unit offset, half the
+            // 32-unit body height.
             AddAttachment(new Enemies.Attachabales.ProjectileLauncher(this,BASE_ATTACK_SPEED,900,1000,new Vector2(0,16),0,img,Vector2.Zero,true));
         }
     }

@@ -10,7 +10,7 @@ namespace Enemies
     {
         /// <summary>
         /// The element picks both the damage and the sprite; poison hits for 30 and other elements
-        /// for 8, with the same second value of 15.
+        /// for 8, with the same defence of 15.
         /// </summary>
         public ElementShooter(Vector2 pos, AttackProperties element)
         {

@@ -8,7 +8,7 @@ using Weapons;
 namespace Enemies
 {
     /// <summary>
-    /// Pooled drop display: one coin icon with the coin count, plus up to any number of item labels
+    /// Pooled drop display: one coin icon with the coin count, plus any number of item labels
     /// stacked above it, all fading together over LIVE_TIME.
     /// </summary>
     public class LootSpawner

@@ -13,7 +13,7 @@ using Physics;
 namespace Enemies
 {
     /// <summary>
-    /// Adds an ICE entry with 0 damage and a second value of 10 on top of the physical hit.
+    /// Adds an ICE entry with 0 damage and a defence of 10 on top of the physical hit.
     /// </summary>
     public class Seal : SteadyMover
     {
